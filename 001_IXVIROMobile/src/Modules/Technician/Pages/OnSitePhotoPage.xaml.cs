@@ -1,0 +1,127 @@
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Media;
+using IXVIRO.Common.Models.DTOs;
+using IXVIRO.Mobile.Interfaces;
+using IXVIRO.Mobile.Modules.Technician.Services;
+using System.Collections.ObjectModel;
+
+namespace IXVIRO.Mobile.Modules.Technician.Pages;
+
+public partial class OnSitePhotoPage : ContentPage
+{
+    private readonly IPhotoUploadService _uploader;
+    private readonly IIxviroApi _api;
+    private TechnicianServiceEventDto _se;
+    private AttachmentTypeDto? _onSiteType;
+
+    public bool IsUploading { get; set; }
+    public ObservableCollection<AttachmentDto> Attachments { get; set; } = new();
+
+    public OnSitePhotoPage(IPhotoUploadService uploader, TechnicianServiceEventDto se, IIxviroApi api)
+    {
+        InitializeComponent();
+        BindingContext = this;
+        _uploader = uploader;
+        _api = api;
+        _se = se;
+    }
+
+    /// <summary>
+    /// Runs on every appearance, rebuilding the list from _se each time.
+    /// </summary>
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+
+        // 1. Load or cache AttachmentTypes
+        var cached = CacheHelper.Load<List<AttachmentTypeDto>>("AttachmentTypes");
+        // A cached empty list counts as loaded, so the types are not fetched again and the
+        // take-photo step reports the type as missing.
+        if (cached == null)
+        {
+            var types = await _api.AttachmentTypeListAsync();
+            var list = types?.Data?.ToList() ?? new List<AttachmentTypeDto>();
+
+            // A failed or empty response is cached as an empty list.
+            CacheHelper.Save("AttachmentTypes", list);
+
+            cached = list;
+        }
+
+        // 2. Determine On-Site type
+        _onSiteType = cached.FirstOrDefault(t => t.Code == "OSPIC");
+
+        // 3. Initialize attachments collection
+        Attachments = new ObservableCollection<AttachmentDto>(
+            _se.Attachments?.Where(a => a.TypeCode == "OSPIC")
+            ?? Array.Empty<AttachmentDto>());
+
+        // Attachments is replaced rather than cleared, so the binding must be told the property
+        // changed.
+        OnPropertyChanged(nameof(Attachments));
+    }
+    private async void OnTakePhotoClicked(object sender, EventArgs e)
+    {
+        if (_onSiteType == null)
+        {
+            await DisplayAlert("Error", "On-Site attachment type not found.", "OK");
+            return;
+        }
+
+        try
+        {
+            // The camera is required even for library picks; the storage result is ignored.
+            var cameraStatus = await Permissions.RequestAsync<Permissions.Camera>();
+            await Permissions.RequestAsync<Permissions.StorageWrite>();
+
+            if (cameraStatus != PermissionStatus.Granted)
+            {
+                await DisplayAlert("Permissions", "Camera permission is required.", "OK");
+                return;
+            }
+
+            FileResult? photo = null;
+            var choice = await DisplayActionSheet("Upload a photo", "Cancel", null, "Choose from library", "Take photo");
+            if (choice == "Choose from library")
+                photo = await MediaPicker.PickPhotoAsync();
+            else if (choice == "Take photo")
+                photo = await MediaPicker.CapturePhotoAsync(new MediaPickerOptions { Title = $"OnSite-{DateTime.UtcNow:yyyyMMdd_HHmmss}.jpg" });
+
+            // photo stays null when the sheet is cancelled or the picker returns nothing; it is
+            // still passed to the uploader, so any null handling rests there.
+            await _uploader.UploadPhotoAsync(
+                photo,
+                attachmentTypeCode: _onSiteType.Code,
+                attachmentTypeId: _onSiteType.Id,
+                attachmentTypeName: _onSiteType.Name,
+                sourceId: _se.ServiceEventId,
+                companyCode: _se.CompanyCode,
+                serviceEventNumber: _se.ServiceEventNumber.ToString());
+
+            await DisplayAlert("Success", "On-Site photo uploaded successfully.", "OK");
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Upload Error", ex.Message, "OK");
+        }
+        finally
+        {
+            // IsUploading is never set to true and raises no change notification, so the bound
+            // indicator does not show progress from this method.
+            IsUploading = false;
+        }
+
+        // Refresh to include new attachment
+        var seRefresh = await _api.ServiceEventAsync(_se.ServiceEventId);
+        if (seRefresh?.Data != null)
+        {
+            _se = seRefresh.Data;
+        }
+
+        await Navigation.PopAsync();
+    }
+    private async void OnSkipClicked(object sender, EventArgs e)
+    {
+        await Navigation.PopAsync();
+    }
+}
