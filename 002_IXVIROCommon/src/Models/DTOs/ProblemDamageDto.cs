@@ -1,0 +1,14 @@
+using System;
+
+namespace IXVIRO.Common.Models.DTOs
+{
+    /// <summary>
+    /// Lookup row for a problem's damage.
+    /// </summary>
+    public class ProblemDamageDto
+    {
+        public Guid Id { get; set; }
+        public string Name { get; set; } = null!;
+        public string? Code { get; set; }
+    }
+}
