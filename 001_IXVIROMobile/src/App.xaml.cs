@@ -31,5 +31,12 @@ namespace IXVIRO.Mobile
             // assigned and runs on its own.
             _rootNav.ToMainPageAsync();
         }
+
+        protected override Window CreateWindow(IActivationState? activationState)
+        {
+            var window = base.CreateWindow(activationState);
+            _rootNav.Attach(window);
+            return window;
+        }
     }
 }

@@ -8,11 +8,9 @@ using IXVIRO.Mobile.Modules.User.Pages;
 using System.IO.Compression;
 using System;
 using Microsoft.Maui.ApplicationModel;
-using IXVIRO.Mobile.Modules.Customer.Pages;
 using System.Runtime.Versioning;
 using CommunityToolkit.Maui.Storage;
-using IXVIRO.Mobile.Constants;
-using IXVIRO.Mobile.Models.DVIRApp;
+using static IXVIRO.Mobile.Constants;
 using IXVIRO.Mobile.Providers;
 using MetroLog;
 using MetroLog.Maui;
@@ -210,7 +208,7 @@ namespace IXVIRO.Mobile
 
             if (!string.IsNullOrWhiteSpace(username) && !string.IsNullOrWhiteSpace(company))
             {
-                bool success = await _restService.UploadLogFileAsync(logFile, username, company);
+                bool success = (await _restService.UploadLogFileAsync(logFile, username, company)).IsSuccessStatusCode;
             }
             else
             {

@@ -109,6 +109,7 @@ namespace IXVIRO.Common
             }
             else
             {
+                cmd.WaitForExit();
                 exitCode = cmd.ExitCode;
                 cmd.Close();
             }

@@ -35,7 +35,7 @@ public class AuthStateProvider : AuthenticationStateProvider
         if (!_isAuthenticated)
         {
             user = new ClaimsPrincipal(new ClaimsIdentity());
-            if (await _tokenService.TryRefreshAsync())
+            if (await _tokenService.TryRefreshAsync(default))
             {
                 user = await BuildClaimsPrincipalAsync();
             }

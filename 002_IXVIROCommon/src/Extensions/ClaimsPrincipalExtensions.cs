@@ -21,7 +21,7 @@ namespace IXVIRO.Common.Extensions
             {
                 return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
-            catch (Exception ex) when (ex is FormatException or InvalidCastException)
+            catch (Exception ex) when (ex is FormatException or InvalidCastException or OverflowException)
             {
                 return defaultValue;
             }

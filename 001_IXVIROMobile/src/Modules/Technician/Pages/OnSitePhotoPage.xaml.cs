@@ -91,12 +91,12 @@ public partial class OnSitePhotoPage : ContentPage
             // still passed to the uploader, so any null handling rests there.
             await _uploader.UploadPhotoAsync(
                 photo,
-                attachmentTypeCode: _onSiteType.Code,
-                attachmentTypeId: _onSiteType.Id,
-                attachmentTypeName: _onSiteType.Name,
-                sourceId: _se.ServiceEventId,
+                typeCode: _onSiteType.Code,
+                photoTypeId: _onSiteType.Id,
+                photoTypeName: _onSiteType.Name,
+                seId: _se.ServiceEventId,
                 companyCode: _se.CompanyCode,
-                serviceEventNumber: _se.ServiceEventNumber.ToString());
+                seNumber: _se.ServiceEventNumber.ToString());
 
             await DisplayAlert("Success", "On-Site photo uploaded successfully.", "OK");
         }

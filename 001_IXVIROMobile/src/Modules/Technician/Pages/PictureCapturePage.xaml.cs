@@ -12,8 +12,6 @@ using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 using IXVIRO.Common.Enums;
 using IXVIRO.Common.Models.DTOs;
-using IXVIRO.Common.Models.Requests;
-using IXVIRO.Common.Models.Responses;
 using IXVIRO.Mobile.Interfaces; // <- IIxviroApi
 using IXVIRO.Mobile.Modules.Technician.Services; // <- IPhotoUploadService
 

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Maui.Controls;
 using System;
 using System.Text.Json;
-using IXVIRO.Mobile.Api;
 using IXVIRO.Common.Models.DTOs;
 using Microsoft.Maui.Storage;
 using IXVIRO.Mobile.Services;
@@ -11,7 +10,6 @@ using Android.Text;
 using Microsoft.Maui.Media;
 using Microsoft.Maui;
 using IXVIRO.Mobile.Modules.Technician.Services;
-using IXVIRO.Mobile.Modules.Technician.Models;
 using System.Collections.Generic;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 

@@ -1,9 +1,7 @@
 using CommunityToolkit.Maui.Views;
 using Microsoft.AspNetCore.Components.Authorization;
 using IXVIRO.Common.Extensions;
-using IXVIRO.Common.Models.Requests;
 using IXVIRO.Mobile.Interfaces;
-using IXVIRO.Mobile.Modules.Common.Services;
 using IXVIRO.Mobile.Modules.Technician.Services;
 using IXVIRO.Mobile.Providers;
 using System.Collections.ObjectModel;

@@ -119,7 +119,7 @@ public class PhotoUploadService : IPhotoUploadService
         return thumbStream.ToArray();
     }
 
-    public async Task<(bool success, AttachmentDto? dto, Photo? photo)> UploadPhotoAsync(FileResult photo, string typeCode, Guid? photoTypeId, string photoTypeName, Guid? seId, 
+    public async Task<(bool Success, AttachmentDto? Attachment, Photo? ClientOnlyPhoto)> UploadPhotoAsync(FileResult photo, string typeCode, Guid? photoTypeId, string photoTypeName, Guid? seId, 
         string companyCode, string seNumber)
     {
         AttachmentDto dto = null;

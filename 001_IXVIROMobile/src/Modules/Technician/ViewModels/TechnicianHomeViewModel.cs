@@ -157,7 +157,7 @@ public partial class TechnicianHomeViewModel : ObservableObject
     [RelayCommand]
     private async Task Impersonate()
     {
-        string? username = await _alertService.ShowInputDialog("Impersonate User", "Enter the username to impersonate:", null, "OK", "Cancel");
+        string? username = await _alertService.ShowInputDialog("Impersonate User", "Enter the username to impersonate:", (string?)null, "OK", "Cancel");
         // Cancelling or leaving the username blank stops before the company code is asked for.
         if (string.IsNullOrWhiteSpace(username))
             return;
