@@ -5,6 +5,9 @@ namespace IXVIRO.Mobile.Modules.Technician.Pages;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class RepairDetailPage : ContentPage
 {
+    private RepairDetailPage ThisPage;
+    private CollectionView carouselView;
+
     /// <summary>
     /// Page built entirely in code; constructor only delegates to InitializeComponent.
     /// </summary>

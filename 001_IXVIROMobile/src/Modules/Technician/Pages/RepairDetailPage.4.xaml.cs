@@ -4,8 +4,10 @@ namespace IXVIRO.Mobile.Modules.Technician.Pages
 {
 	public partial class RepairDetailPage : global::Microsoft.Maui.Controls.ContentPage
 	{
-		private sealed partial class RepairDetailTemplate
+		private sealed partial class RepairTemplateLoader
 		{
+			internal global::IXVIRO.Mobile.Modules.Technician.Pages.RepairDetailPage root;
+
 			/// <summary>
 			/// Builds the repair card in code: a frame holding one stacked column of label and
 			/// entry pairs, in the order they are added here.

@@ -7,8 +7,10 @@ namespace IXVIRO.Mobile.Modules.Technician.Pages;
 
 public partial class RepairDetailPage : ContentPage
 {   
-    private sealed partial class gr
+    private sealed partial class ProblemTemplateLoader
     {
+        internal RepairDetailPage root;
+
         /// <summary>
         /// Builds the repair card without a binding context of its own, so every path below
         /// resolves against whatever object the card is bound to. A renamed property there leaves

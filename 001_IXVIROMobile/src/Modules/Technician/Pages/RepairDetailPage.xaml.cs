@@ -61,7 +61,7 @@ public partial class RepairDetailPage : ContentPage
             IsBusy = true;
 
             // Important: only load problems/dropdowns here — NOT repair detail
-            await LoadDropdownsAndProblems(SE);
+            await InitData(SE);
         }
 
         // Raises the name "Items" on this page, not on VM.
@@ -91,6 +91,9 @@ public partial class RepairDetailPage : ContentPage
         IsBusy = false;
     }
 
+    // Older loader, no longer called: it needs API IIxviroApi lacks (tread patterns, manufacturers,
+    // per-event problem lists) and ProblemViewModel members that do not exist; InitData loads the page.
+#if false
     private async Task LoadDropdownsAndProblems(TechnicianServiceEventDto se)
     {
         // DROP-DOWN DATA
@@ -165,6 +168,7 @@ public partial class RepairDetailPage : ContentPage
             Problems.Add(vm);
         }
     }
+#endif
 
     // ----------------------------------------------------
     // SAVE BUTTON HANDLER
