@@ -77,8 +77,8 @@ public partial class RepairDetailPage
         }
         OnPropertyChanged(nameof(Damages));
 
-        // === Positions
-        var cachedPositions = CacheHelper.Load<List<ProblemStatusPositionDto>>("Positions");
+        // === Positions (for the event's unit type, cached per unit type)
+        var cachedPositions = CacheHelper.Load<List<ProblemStatusPositionDto>>("Positions" + se.Unit?.UnitTypeCode);
         if (cachedPositions != null)
         {
             Positions = new ObservableCollection<ProblemStatusPositionDto>(cachedPositions);
@@ -88,7 +88,7 @@ public partial class RepairDetailPage
             var response = await _api.ProblemPositionListAsync(null, se.Unit?.UnitTypeCode);
             var positions = response?.Data?.ToList() ?? [];
             Positions = new ObservableCollection<ProblemStatusPositionDto>(positions);
-            CacheHelper.Save("Positions", positions);
+            CacheHelper.Save("Positions" + se.Unit?.UnitTypeCode, positions);
         }
         OnPropertyChanged(nameof(Positions));
         #endregion

@@ -64,8 +64,8 @@ public partial class RepairDetailPage : ContentPage
             await InitData(SE);
         }
 
-        // Raises the name "Items" on this page, not on VM.
-        OnPropertyChanged(nameof(VM.Items));
+        // The binding reads "VM.Items", so it is told that VM changed.
+        OnPropertyChanged(nameof(VM));
 
         await Dispatcher.DispatchAsync(async () =>
         {
@@ -178,17 +178,17 @@ public partial class RepairDetailPage : ContentPage
         // ----------------------------------------------------
         // VALIDATION FIRST (BEFORE ANY NETWORK CALLS)
         // ----------------------------------------------------
-        if (RepairDetail.RollTime == null)
+        if (string.IsNullOrWhiteSpace(RepairDetail.RollTime))
         {
             await DisplayAlert("Validation Error", "Please enter a valid Roll Time.", "OK");
             return;
         }
-        if (RepairDetail.TimeOfArrival == null)
+        if (string.IsNullOrWhiteSpace(RepairDetail.TimeOfArrival))
         {
             await DisplayAlert("Validation Error", "Please enter a valid Time of Arrival.", "OK");
             return;
         }
-        if (RepairDetail.Odometer == null)
+        if (string.IsNullOrWhiteSpace(RepairDetail.Odometer))
         {
             await DisplayAlert("Validation Error", "Please enter a valid Odometer reading.", "OK");
             return;
@@ -214,7 +214,7 @@ public partial class RepairDetailPage : ContentPage
                     await DisplayAlert("Validation Error", $"Please select a Part Disposition for {problem.ProblemLabel}.", "OK");
                     return;
                 }
-                if (problem.Size == null)
+                if (string.IsNullOrWhiteSpace(problem.Size))
                 {
                     await DisplayAlert("Validation Error", $"Please enter a Size for {problem.ProblemLabel}.", "OK");
                     return;
@@ -224,12 +224,12 @@ public partial class RepairDetailPage : ContentPage
                     await DisplayAlert("Validation Error", $"Please select a Position for {problem.ProblemLabel}.", "OK");
                     return;
                 }
-                if (problem.SelectedMake == null)
+                if (string.IsNullOrWhiteSpace(problem.SelectedMake))
                 {
                     await DisplayAlert("Validation Error", $"Please enter a Brand for {problem.ProblemLabel}.", "OK");
                     return;
                 }
-                if (problem.SelectedTreadPattern == null)
+                if (string.IsNullOrWhiteSpace(problem.SelectedTreadPattern))
                 {
                     await DisplayAlert("Validation Error", $"Please enter a Tread Pattern for {problem.ProblemLabel}.", "OK");
                     return;
@@ -311,12 +311,10 @@ public partial class RepairDetailPage : ContentPage
     }
 
     /// <summary>
-    /// This shadows the PropertyChanged event of the base page, so listeners to the base event
-    /// never hear these notifications.
+    /// Raises the page's own PropertyChanged event, the one its bindings listen to.
     /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
     protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
     {
-        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        base.OnPropertyChanged(propertyName);
     }
 }
