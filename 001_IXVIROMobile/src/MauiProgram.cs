@@ -56,9 +56,12 @@ public static class MauiProgram
 
         // The API client and the token refresh client both follow the selected environment.
         builder.Services.AddTransient<BearerTokenHandler>();
-        builder.Services.AddRefitClient<IIxviroApi>()
-            .ConfigureHttpClient((sp, c) => c.BaseAddress = new Uri(sp.GetRequiredService<IEnvironmentService>().BaseApiUrl))
-            .AddHttpMessageHandler<BearerTokenHandler>();
+        // The checked-in client (Refit/Implementation) carries the name an older Refit looked up,
+        // so it is created here over Refit's request builder instead of being found by name.
+        var generatedClient = Type.GetType("Refit.Implementation.Generated+IXVIROMobileInterfacesIIxviroApi")!;
+        builder.Services.AddHttpClient(nameof(IIxviroApi), (sp, c) => c.BaseAddress = new Uri(sp.GetRequiredService<IEnvironmentService>().BaseApiUrl))
+            .AddHttpMessageHandler<BearerTokenHandler>()
+            .AddTypedClient(client => (IIxviroApi)Activator.CreateInstance(generatedClient, client, RequestBuilder.ForType<IIxviroApi>())!);
         builder.Services.AddHttpClient("AuthRefresh", (sp, c) => c.BaseAddress = new Uri(sp.GetRequiredService<IEnvironmentService>().BaseApiUrl));
 
         // Pages and view models

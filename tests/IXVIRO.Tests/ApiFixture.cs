@@ -1,5 +1,6 @@
 using IxviroApi;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace IXVIRO.Tests;
 
@@ -8,7 +9,7 @@ namespace IXVIRO.Tests;
 /// own temporary data folder, and stops it on Dispose. Use as IClassFixture&lt;ApiFixture&gt; or
 /// in a collection fixture. Each instance is seeded afresh from seed.json.
 /// </summary>
-public sealed class ApiFixture : IDisposable
+public class ApiFixture : IDisposable
 {
     private readonly WebApplication _app;
 
@@ -18,12 +19,19 @@ public sealed class ApiFixture : IDisposable
     /// <summary>Where the stand-in keeps uploaded files (files/) and log uploads (logs/).</summary>
     public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "ixviro-api-test-" + Guid.NewGuid().ToString("N"));
 
-    public ApiFixture()
+    // Port 0: Kestrel picks a free port, and app.Urls reports it once started.
+    public ApiFixture() : this("http://127.0.0.1:0")
     {
-        // Port 0: Kestrel picks a free port, and app.Urls reports it once started.
-        _app = IxviroApiServer.Start("http://127.0.0.1:0", DataFolder);
+    }
+
+    protected ApiFixture(string url)
+    {
+        _app = IxviroApiServer.Start(url, DataFolder);
         BaseUrl = _app.Urls.Single().TrimEnd('/') + "/";
     }
+
+    /// <summary>The stand-in's in-memory data.</summary>
+    public Store Store => _app.Services.GetRequiredService<Store>();
 
     public void Dispose()
     {

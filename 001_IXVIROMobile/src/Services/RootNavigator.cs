@@ -72,7 +72,8 @@ public sealed class RootNavigator : IRootNavigator
             // If we know our window, switch it
             if (_window is not null)
             {
-                _window.Page = new NavigationPage(page);
+                // A shell is a root of its own and can't sit inside a navigation page.
+                _window.Page = page is Shell ? page : new NavigationPage(page);
                 return;
             }
 
