@@ -34,6 +34,12 @@ public sealed class HostOptions
     /// <summary>The installed app's version.</summary>
     public string AppVersion { get; set; } = "1.0.0";
 
+    /// <summary>
+    /// Host names the phone's web views reach on this machine, as a hosts file would: name to
+    /// address, e.g. "tech.fieldservice.example" to "http://127.0.0.1:5080/". Others don't load.
+    /// </summary>
+    public Dictionary<string, string> Hosts { get; } = new(StringComparer.OrdinalIgnoreCase);
+
     /// <summary>Answer the permission dialog with "deny".</summary>
     public bool DenyPermissions { get; set; }
 
@@ -49,6 +55,7 @@ public sealed partial class PhoneHost
     readonly HttpWatch _http = new();
     readonly HostMediaPicker _media;
     readonly ItemViews _items = new();
+    readonly HostBrowser _browser;
     Window _window = null!;
     Dialog? _dialog;
 
@@ -67,6 +74,7 @@ public sealed partial class PhoneHost
         DataFolder = options.DataFolder;
         _ui = new UiThread(Log);
         _media = new HostMediaPicker(Log);
+        _browser = new HostBrowser(options.Hosts, Log);
     }
 
     public static PhoneHost Start(HostOptions options)
@@ -145,6 +153,8 @@ public sealed partial class PhoneHost
         {
             if (e.Element is Page page)
                 AttachHandler(page);
+            else if (e.Element is WebView web)
+                _browser.Attach(web, context);
         };
         foreach (var page in _window.GetVisualTreeDescendants().OfType<Page>())
             AttachHandler(page);

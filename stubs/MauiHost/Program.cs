@@ -1,6 +1,6 @@
 // Stand-in for the phone: a console program that runs the IXVIRO app and takes a person's (or a
 // piped script's) commands, one a line. Options: --data DIR, --env NAME, --api URL, --app-version V,
-// --deny.
+// --deny, --host NAME=URL (a host name the web views reach here).
 using MauiHost;
 
 var options = new HostOptions();
@@ -13,8 +13,9 @@ for (var i = 0; i < args.Length; i++)
         case "--api": options.ApiUrl = args[++i]; break;
         case "--app-version": options.AppVersion = args[++i]; break;
         case "--deny": options.DenyPermissions = true; break;
+        case "--host": options.Hosts[args[++i].Split('=', 2)[0]] = args[i].Split('=', 2)[1]; break;
         default:
-            Console.Error.WriteLine("usage: MauiHost [--data DIR] [--env NAME] [--api URL] [--app-version V] [--deny]");
+            Console.Error.WriteLine("usage: MauiHost [--data DIR] [--env NAME] [--api URL] [--app-version V] [--deny] [--host NAME=URL]");
             return 2;
     }
 }

@@ -97,7 +97,7 @@ public sealed partial class PhoneHost
             Switch s => $"switch{name}: {(s.IsToggled ? "on" : "off")}",
             ItemsView list => $"list{name}: {(list.ItemsSource as IEnumerable)?.Cast<object>().Count() ?? 0} item(s)",
             GraphicsView => $"drawing{name}",
-            WebView w => $"webview{name}: {(w.Source as UrlWebViewSource)?.Url}",
+            WebView w => $"webview{name}: {HostWebViewHandler.Describe(w)}",
             Image => null,
             ActivityIndicator a => a.IsRunning ? $"busy{name}" : null,
             _ => null
@@ -158,6 +158,8 @@ public sealed partial class PhoneHost
 
     void Tap(string what)
     {
+        if (Find(what) is null && HostWebViewHandler.Tap(Visible(_window.Page!), what))
+            return;
         var element = Find(what) ?? throw new HostCommandException($"nothing to tap called {what}");
         if (element is VisualElement { IsEnabled: false })
             throw new HostCommandException($"{what} is disabled");
@@ -186,6 +188,8 @@ public sealed partial class PhoneHost
 
     void Type(string what, string text)
     {
+        if (Find(what, e => e is InputView or IXVIRO.Mobile.Controls.OutlinedEntry) is null && HostWebViewHandler.Type(Visible(_window.Page!), what, text))
+            return;
         var element = Find(what, e => e is InputView or IXVIRO.Mobile.Controls.OutlinedEntry) ?? throw new HostCommandException($"no entry called {what}");
         if (element is IXVIRO.Mobile.Controls.OutlinedEntry outlined)
         {
