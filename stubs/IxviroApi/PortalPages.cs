@@ -1,4 +1,4 @@
-// Stand-in for the IXVIRO technician web portal pages the app's WebView opens: the login page and the work-orders page with its hidden tracking fields.
+// Stand-in for the IXVIRO technician web portal pages the app's WebView opens: the login page, log out, and the work-orders page (also after a status update) with its hidden tracking fields.
 using System.Net;
 using System.Security.Cryptography;
 
@@ -33,33 +33,72 @@ public static class PortalPages
             return Results.Redirect("/technicians/getworkorders");
         });
 
-        // TrackLocation is "True" while one of the technician's events in the signed-in company is
-        // en route (status 4); EnRouteServiceEventId and EnRouteTechnicianId then name that event
-        // and the technician.
-        app.MapGet("/technicians/getworkorders", (HttpContext ctx, Store store) =>
+        app.MapPost("/identity/account/logout", (HttpContext ctx, Store store) =>
         {
             lock (store.Lock)
-            {
-                if (ctx.Request.Cookies[Cookie] is not { } s || !store.PortalSessions.TryGetValue(s, out var session)
-                    || store.FindUser(session.UserId) is not { } u)
-                    return Results.Redirect("/identity/account/login");
-                var events = store.Data.ServiceEvents.Where(e => e.TechnicianNumber == u.EmployeeNumber
-                    && string.Equals(e.CompanyCode, session.CompanyCode, StringComparison.OrdinalIgnoreCase)).ToList();
-                var enRoute = events.FirstOrDefault(e => e.StatusTypeCode == "4");
-                var rows = string.Concat(events.Select(e =>
-                    $"<tr><td>{e.ServiceEventNumber}</td><td>{H(e.CustomerProfile?.Name)}</td><td>{H(e.StatusTypeName)}</td></tr>"));
-                return Html($"""
-                    <h1>Work orders: {H(u.FullName)} ({H(session.CompanyCode)})</h1>
-                    <input type="hidden" id="currentStatus" value="{H((enRoute ?? events.FirstOrDefault())?.StatusTypeCode)}" />
-                    <input type="hidden" id="TrackLocation" value="{(enRoute is null ? "False" : "True")}" />
-                    <input type="hidden" id="EnRouteServiceEventId" value="{enRoute?.ServiceEventId}" />
-                    <input type="hidden" id="EnRouteTechnicianId" value="{(enRoute is null ? "" : u.Id)}" />
-                    <table><tr><th>Event</th><th>Customer</th><th>Status</th></tr>{rows}</table>
-                    <p id="device"></p>
-                    {SetDeviceScript}
-                    """);
-            }
+                if (ctx.Request.Cookies[Cookie] is { } s)
+                    store.PortalSessions.Remove(s);
+            ctx.Response.Cookies.Delete(Cookie);
+            return Results.Redirect("/identity/account/login");
         });
+
+        app.MapGet("/technicians/getworkorders", (HttpContext ctx, Store store) => WorkOrders(ctx, store, null));
+
+        // Sets one of the technician's events (by its number) to a status code, then shows the
+        // work orders again at this address.
+        app.MapPost("/technicians/updateworkorderstatus", async (HttpContext ctx, Store store) =>
+        {
+            var form = await ctx.Request.ReadFormAsync();
+            return WorkOrders(ctx, store, (form["ServiceEventNumber"].ToString(), form["StatusTypeCode"].ToString()));
+        });
+    }
+
+    // TrackLocation is "True" while one of the technician's events in the signed-in company is en
+    // route (status 4); EnRouteServiceEventId and EnRouteTechnicianId then name that event and the
+    // technician.
+    private static IResult WorkOrders(HttpContext ctx, Store store, (string Number, string Code)? update)
+    {
+        lock (store.Lock)
+        {
+            if (ctx.Request.Cookies[Cookie] is not { } s || !store.PortalSessions.TryGetValue(s, out var session)
+                || store.FindUser(session.UserId) is not { } u)
+                return Results.Redirect("/identity/account/login");
+            var events = store.Data.ServiceEvents.Where(e => e.TechnicianNumber == u.EmployeeNumber
+                && string.Equals(e.CompanyCode, session.CompanyCode, StringComparison.OrdinalIgnoreCase)).ToList();
+            var message = "";
+            if (update is var (number, code))
+            {
+                if (events.FirstOrDefault(e => e.ServiceEventNumber.ToString() == number) is not { } changed
+                    || !store.Data.StatusTypes.TryGetValue(code, out var name))
+                    message = $"No event {number} or no status {code}.";
+                else
+                {
+                    (changed.StatusTypeCode, changed.StatusTypeName) = (code, name);
+                    changed.StatusUpdateDate = changed.UpdateDate = DateTimeOffset.UtcNow;
+                    message = $"Event {number} is now {name}.";
+                }
+            }
+            var enRoute = events.FirstOrDefault(e => e.StatusTypeCode == "4");
+            var rows = string.Concat(events.Select(e =>
+                $"<tr><td>{e.ServiceEventNumber}</td><td>{H(e.CustomerProfile?.Name)}</td><td>{H(e.StatusTypeName)}</td></tr>"));
+            return Html($"""
+                <h1>Work orders: {H(u.FullName)} ({H(session.CompanyCode)})</h1>
+                <p>{H(message)}</p>
+                <input type="hidden" id="currentStatus" value="{H((enRoute ?? events.FirstOrDefault())?.StatusTypeCode)}" />
+                <input type="hidden" id="TrackLocation" value="{(enRoute is null ? "False" : "True")}" />
+                <input type="hidden" id="EnRouteServiceEventId" value="{enRoute?.ServiceEventId}" />
+                <input type="hidden" id="EnRouteTechnicianId" value="{(enRoute is null ? "" : u.Id)}" />
+                <table><tr><th>Event</th><th>Customer</th><th>Status</th></tr>{rows}</table>
+                <form method="post" action="/technicians/updateworkorderstatus">
+                  <input id="ServiceEventNumber" name="ServiceEventNumber" placeholder="Event" />
+                  <input id="StatusTypeCode" name="StatusTypeCode" placeholder="Status code" />
+                  <button type="submit">Update status</button>
+                </form>
+                <form method="post" action="/identity/account/logout"><button type="submit">Log out</button></form>
+                <p id="device"></p>
+                {SetDeviceScript}
+                """);
+        }
     }
 
     private static IResult LoginPage(string? error) => Html($"""
