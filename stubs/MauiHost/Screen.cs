@@ -248,10 +248,33 @@ public sealed partial class PhoneHost
         }).ToList();
         if (stroke.Count == 0)
             throw new HostCommandException("a stroke needs points");
+        LayOut((View)view);
         view.StartInteraction([stroke[0]]);
         foreach (var point in stroke.Skip(1))
             view.DragInteraction([point]);
         view.EndInteraction([stroke[^1]], true);
         Log.Write($"[phone] drew {stroke.Count} point(s) on {what}");
+    }
+
+    /// <summary>
+    /// Views get no layout pass here, so a surface under the finger is given the size a 411 x 891
+    /// phone screen leaves it: the width inside the paddings and margins around it, the height
+    /// asked for by it or by its containers (less their padding), at most the screen's.
+    /// </summary>
+    static void LayOut(View view)
+    {
+        if (view.Width > 0 && view.Height > 0)
+            return;
+        double width = 411, height = 891, insetX = 0, insetY = 0;
+        for (Element? e = view; e is VisualElement v; e = e.Parent)
+        {
+            if (v != view && v is IPadding p)
+                (insetX, insetY) = (insetX + p.Padding.HorizontalThickness, insetY + p.Padding.VerticalThickness);
+            if (v.HeightRequest >= 0)
+                height = Math.Min(height, v.HeightRequest - insetY);
+            if (v is View { Margin: var m })
+                (insetX, insetY) = (insetX + m.HorizontalThickness, insetY + m.VerticalThickness);
+        }
+        ((IView)view).Frame = new Rect(0, 0, width - insetX, Math.Min(height, 891 - insetY));
     }
 }
