@@ -92,7 +92,7 @@ public sealed partial class PhoneHost
             ImageButton => $"imagebutton{name}",
             Entry en => $"entry{name}: \"{en.Text}\"{(string.IsNullOrEmpty(en.Placeholder) ? "" : $" ({en.Placeholder})")}",
             Editor ed => $"editor{name}: \"{ed.Text}\"",
-            Picker p => $"picker{name}: {p.SelectedItem?.ToString() ?? "(none)"} of [{string.Join(" | ", PickerItems(p))}]",
+            Picker p => $"picker{name}: {(p.SelectedItem is { } s && p.ItemDisplayBinding is Binding b ? Display(s, b.Path) : p.SelectedItem?.ToString()) ?? "(none)"} of [{string.Join(" | ", PickerItems(p))}]",
             CheckBox c => $"checkbox{name}: {(c.IsChecked ? "on" : "off")}",
             Switch s => $"switch{name}: {(s.IsToggled ? "on" : "off")}",
             ItemsView list => $"list{name}: {(list.ItemsSource as IEnumerable)?.Cast<object>().Count() ?? 0} item(s)",
@@ -131,8 +131,8 @@ public sealed partial class PhoneHost
     }
 
     /// <summary>
-    /// An element by x:Name, text, label or placeholder, visible ones first; "TEXT@N" looks only
-    /// in list item N.
+    /// An element by x:Name, text, label (an input's: the label above it) or placeholder, visible
+    /// ones first; "TEXT@N" looks only in list item N.
     /// </summary>
     Element? Find(string what, Func<Element, bool>? kind = null)
     {
@@ -144,8 +144,15 @@ public sealed partial class PhoneHost
             what = what[..at];
         }
         var candidates = Walk(Visible(_window.Page!)).Where(c => item is null || c.Item == item).ToList();
+        // An entry or picker with no name of its own goes by the label just above it.
+        var above = new Dictionary<Element, string?>();
+        string? last = null;
+        foreach (var (e, _, _, _) in candidates)
+            if (e is Label l) last = l.Text;
+            else if (e is InputView or Picker) above[e] = last;
         bool Matches(Element e) =>
             NamesOf(e).Contains(what) ||
+            above.TryGetValue(e, out var label) && string.Equals(label, what, StringComparison.OrdinalIgnoreCase) ||
             e is Button b && string.Equals(b.Text, what, StringComparison.OrdinalIgnoreCase) ||
             e is Label l && string.Equals(l.Text, what, StringComparison.OrdinalIgnoreCase) ||
             e is Entry en && string.Equals(en.Placeholder, what, StringComparison.OrdinalIgnoreCase) ||
