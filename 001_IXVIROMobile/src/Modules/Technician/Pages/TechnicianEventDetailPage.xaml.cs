@@ -336,7 +336,7 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
 
         UpdateButtonVisibility();
 
-        OnPropertyChanged(nameof(_se));
+        OnPropertyChanged(string.Empty);
     }
 
     private async Task OnRepairDetailSaved()
