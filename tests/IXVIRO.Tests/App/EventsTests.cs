@@ -109,7 +109,7 @@ public sealed class EventsTests(LocalApiFixture api)
     }
 
     [Fact]
-    public void View_detail_shows_the_customers_notes_and_preferences()
+    public void View_detail_shows_the_customers_memo_notes_and_preferences()
     {
         var phone = api.EventsOf(api.Technician("2").User);
         phone.Execute("item 1");
@@ -118,6 +118,7 @@ public sealed class EventsTests(LocalApiFixture api)
 
         var page = phone.Execute("show");
         Assert.Contains("== Customer Notes (CustomerDetailsPage)", page);
+        Assert.Contains("label: Acme Freight: call the fleet desk before any tire replacement.", page);
         Assert.Contains("label: Driver must stay with the vehicle.", page);
         Assert.Contains("label: PO Required", page);
         Assert.Contains("label: No notes found for customer. (hidden)", page);
