@@ -1,7 +1,9 @@
 // Stand-in for the phone's platform part of MAUI Essentials: file-backed Preferences and
 // SecureStorage, app and device info, folders, the launcher and the media picker, plugged in
-// through Essentials' own SetDefault/SetCurrent seams.
+// through Essentials' own SetDefault/SetCurrent seams; a file result (a picked photo) opens the
+// file as the platform part would.
 using System.Reflection;
+using HarmonyLib;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
@@ -133,6 +135,20 @@ class HostMediaPicker(HostLog log) : IMediaPicker
     public Task<FileResult?> CaptureVideoAsync(MediaPickerOptions? options = null) => Next("video camera");
     public async Task<List<FileResult>> PickVideosAsync(MediaPickerOptions? options = null) =>
         await Next("video gallery") is { } f ? [f] : [];
+}
+
+/// <summary>FileBase has no seam for reading: its platform part is patched to open the file.</summary>
+static class HostFileRead
+{
+    public static void Install() =>
+        new Harmony("MauiHost.FileRead").Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"),
+            prefix: new HarmonyMethod(typeof(HostFileRead), nameof(OpenPrefix)));
+
+    static bool OpenPrefix(FileBase __instance, ref Task<Stream> __result)
+    {
+        __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+        return false;
+    }
 }
 
 static class Essentials

@@ -85,6 +85,7 @@ public sealed partial class PhoneHost
             if (!_installed)
             {
                 PermissionGate.Install();
+                HostFileRead.Install();
                 _installed = true;
             }
         }
