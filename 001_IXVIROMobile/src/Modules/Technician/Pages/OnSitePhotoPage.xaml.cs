@@ -89,6 +89,8 @@ public partial class OnSitePhotoPage : ContentPage
 
             // photo stays null when the sheet is cancelled or the picker returns nothing; it is
             // still passed to the uploader, so any null handling rests there.
+            IsUploading = true;
+            OnPropertyChanged(nameof(IsUploading));
             await _uploader.UploadPhotoAsync(
                 photo,
                 typeCode: _onSiteType.Code,
@@ -106,9 +108,8 @@ public partial class OnSitePhotoPage : ContentPage
         }
         finally
         {
-            // IsUploading is never set to true and raises no change notification, so the bound
-            // indicator does not show progress from this method.
             IsUploading = false;
+            OnPropertyChanged(nameof(IsUploading));
         }
 
         // Refresh to include new attachment
