@@ -98,6 +98,7 @@ public partial class PictureCapturePage : ContentPage
     {
         base.OnAppearing();
         IsBusy = true;
+        OnPropertyChanged(nameof(IsNotBusy));
 
         // A cached list is used as is, even when empty; only a null result reaches the API.
         var cached = CacheHelper.Load<List<AttachmentTypeDto>>("AttachmentTypes");
@@ -132,6 +133,7 @@ public partial class PictureCapturePage : ContentPage
 
         LoadServiceEventAttachments();   // populates per-type Attachments collections
         IsBusy = false;
+        OnPropertyChanged(nameof(IsNotBusy));
     }
 
     private void LoadServiceEventAttachments()
@@ -248,6 +250,7 @@ public partial class PictureCapturePage : ContentPage
             // Set after the dialogs so the busy overlay doesn't hide the page while the user is
             // choosing a source.
             IsBusy = true;
+            OnPropertyChanged(nameof(IsNotBusy));
             var (isUploaded, addedAttachment, addedPic) = await _uploader.UploadPhotoAsync(photo, 
                                                             _pictureTypeCode, 
                                                             _pictureType, 
@@ -303,6 +306,7 @@ public partial class PictureCapturePage : ContentPage
         finally
         {
             IsBusy = false;
+            OnPropertyChanged(nameof(IsNotBusy));
         }
     }
 
