@@ -113,7 +113,10 @@ public sealed class PhotoTests(LocalApiFixture api)
     {
         var phone = LoggedIn();
         var before = Attachments(240103, "RPPIC").Count;
-        Open(phone, 240103, (u, se, a) => new PictureCapturePage(u, se, a));
+        var page = Open(phone, 240103, (u, se, a) => new PictureCapturePage(u, se, a));
+        var tiles = ((Grid)page.Content).Children.OfType<Grid>().Last();
+        var shown = new List<bool>();
+        tiles.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(tiles.IsVisible)) shown.Add(tiles.IsVisible); };
 
         phone.Execute($"photo {Jpeg(640, 480, 1)}");
         Assert.DoesNotContain("[choose]", phone.Execute("tap Repair"));
@@ -121,6 +124,7 @@ public sealed class PhotoTests(LocalApiFixture api)
         Assert.Contains("[alert] Success: Repair photo uploaded successfully.", phone.Execute("Choose from library"));
         phone.Execute("OK");
 
+        Assert.Equal([false, true], shown);
         Assert.Equal(before + 1, Attachments(240103, "RPPIC").Count);
         Assert.Contains($"label: {before + 1}", phone.Execute("show"));
     }
