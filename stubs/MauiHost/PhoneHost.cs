@@ -6,6 +6,7 @@ using System.Collections;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using CommunityToolkit.Mvvm.Messaging;
 using IXVIRO.Mobile;
 using IXVIRO.Mobile.Models;
 using IXVIRO.Mobile.Services;
@@ -58,6 +59,7 @@ public sealed partial class PhoneHost
     readonly HostBrowser _browser;
     Window _window = null!;
     Dialog? _dialog;
+    MainActivity _activity = null!;
 
     public HostLog Log { get; }
 
@@ -102,14 +104,23 @@ public sealed partial class PhoneHost
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
             .Invoke(null, [new Func<bool>(() => host._ui.IsUiThread), new Action<Action>(host._ui.Enqueue)]);
         Essentials.PlugIn(options.DataFolder, options.AppVersion, host.Log, host._media);
+        // A new app process: no activity of an earlier one hears the app's messages.
+        WeakReferenceMessenger.Default.Reset();
+        Android.App.NotificationManager.Changed = (notification, shown) => host.Log.Write(shown
+            ? $"[phone] notification: {notification.ContentTitle}: {notification.ContentText}"
+            : $"[phone] notification removed: {notification.ContentTitle}");
 
         host._ui.RunAsync(async () =>
         {
+            // As Android does: the application object first, then the app, then its launcher activity.
+            new MainApplication().OnCreate();
             host.App = MauiProgram.CreateMauiApp();
             if (options.Environment is not null && options.ApiUrl is not null)
                 host.App.Services.GetRequiredService<IOptions<AppSettings>>().Value.ApiEnvironments[options.Environment] = options.ApiUrl;
             if (options.Environment is not null)
                 await host.App.Services.GetRequiredService<IEnvironmentService>().SetEnvironmentAsync(options.Environment);
+            host._activity = new MainActivity();
+            host._activity.PerformCreate(null);
             host.CreateWindow();
         }).GetAwaiter().GetResult();
         host.WaitIdle();

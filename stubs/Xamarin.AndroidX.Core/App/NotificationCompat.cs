@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.AndroidX.Core's AndroidX.Core.App.NotificationCompat.Builder: collects the notification's channel, title, text, small icon and content intent into an Android.App.Notification.
+// Stand-in for Xamarin.AndroidX.Core's AndroidX.Core.App.NotificationCompat.Builder: collects the notification's channel, title and text into an Android.App.Notification.
 using Android.App;
 using Android.Content;
 
@@ -13,8 +13,6 @@ public static class NotificationCompat
         private readonly string _channelId;
         private string? _contentTitle;
         private string? _contentText;
-        private int _smallIcon;
-        private PendingIntent? _contentIntent;
 
         /// <summary>A builder for a notification posted to <paramref name="channelId"/>.</summary>
         public Builder(Context context, string channelId)
@@ -40,18 +38,16 @@ public static class NotificationCompat
         /// <summary>The drawable resource id of the status bar icon.</summary>
         public Builder SetSmallIcon(int icon)
         {
-            _smallIcon = icon;
             return this;
         }
 
         /// <summary>The intent sent when the notification is tapped.</summary>
         public Builder SetContentIntent(PendingIntent? intent)
         {
-            _contentIntent = intent;
             return this;
         }
 
         /// <summary>The notification with everything set so far.</summary>
-        public Notification Build() => new(_channelId, _contentTitle, _contentText, _smallIcon, _contentIntent);
+        public Notification Build() => new(_channelId, _contentTitle, _contentText);
     }
 }

@@ -24,6 +24,7 @@ static class Phone
             ApiUrl = api.BaseUrl,
             AppVersion = appVersion,
             DenyPermissions = deny,
+            Hosts = { ["tech.fieldservice.example"] = api.BaseUrl },
             Echo = null
         });
 

@@ -15,43 +15,33 @@ public sealed class PortalLogsBlazorTests(LocalApiFixture api)
 {
     const string EnRouteEvent = "5e000000-0000-4000-8000-000000000001";
 
-    PhoneHost Start()
-    {
-        var options = new HostOptions
-        {
-            DataFolder = Path.Combine(Path.GetTempPath(), "ixviro-phone-" + Guid.NewGuid().ToString("N")),
-            Environment = "Local",
-            ApiUrl = api.BaseUrl,
-            Echo = null
-        };
-        options.Hosts["tech.fieldservice.example"] = api.BaseUrl;
-        return PhoneHost.Start(options);
-    }
-
-    static void PortalLogIn(PhoneHost phone)
+    static string PortalLogIn(PhoneHost phone, string user = "jsmith")
     {
         phone.Execute("tap Service Events Portal");
-        phone.Execute("type Input_UserName jsmith");
+        phone.Execute($"type Input_UserName {user}");
         phone.Execute("type Input_Password Tech123!");
         phone.Execute("type Input_Company IXVIRO");
-        phone.Execute("tap Log in");
+        return phone.Execute("tap Log in");
     }
 
     [Fact]
-    public void The_portal_page_starts_tracking_for_the_en_route_event_posts_fixes_and_stops_on_log_out()
+    public void The_portal_page_starts_tracking_for_the_en_route_event_posts_fixes_and_stops_on_the_status_change()
     {
-        var phone = Start();
-        PortalLogIn(phone);
+        var (user, events) = api.Technician("4");
+        var phone = api.Start();
+        Assert.Contains("[phone] notification: IXVIRO Technician Location: Start Requesting Location Changes", PortalLogIn(phone, user));
         Assert.Contains("hidden TrackLocation: \"True\"", phone.Execute("show"));
 
         phone.Execute("gps 29.4252 -98.4946");
-        phone.Execute("tap Log out");
+        phone.Execute($"type ServiceEventNumber {events[0].ServiceEventNumber}");
+        phone.Execute("type StatusTypeCode 5");
+        Assert.Contains("[phone] notification removed: IXVIRO Technician Location", phone.Execute("tap Update status"));
         phone.Execute("gps 29.5 -98.5");
         phone.Execute("wait 300");
 
         lock (api.Store.Lock)
         {
-            Assert.Contains(api.Store.LegacyLocations, l => l.EntityId == EnRouteEvent && l.Latitude == 29.4252 && l.Longitude == -98.4946);
+            Assert.Contains(api.Store.LegacyLocations, l => l.EntityId == events[0].ServiceEventId.ToString() && l.Latitude == 29.4252 && l.Longitude == -98.4946);
             Assert.DoesNotContain(api.Store.LegacyLocations, l => l.Latitude == 29.5);
         }
     }
@@ -59,7 +49,7 @@ public sealed class PortalLogsBlazorTests(LocalApiFixture api)
     [Fact]
     public void A_failed_location_post_goes_to_the_error_log()
     {
-        var phone = Start();
+        var phone = api.Start();
         // No event id: the back end refuses the fix.
         phone.OnUi(() => { phone.App.Services.GetRequiredService<ILocationService>().Start("", "tech-7"); return 0; });
 
@@ -74,7 +64,7 @@ public sealed class PortalLogsBlazorTests(LocalApiFixture api)
     [Fact]
     public void Share_logs_uploads_a_zip_with_the_app_log_lines()
     {
-        var phone = Start();
+        var phone = api.Start();
         PortalLogIn(phone);
         phone.Execute("tap Log out");
         phone.Execute("back");
@@ -92,7 +82,7 @@ public sealed class PortalLogsBlazorTests(LocalApiFixture api)
     [Fact]
     public void Missing_user_or_company_stops_the_upload_with_an_alert()
     {
-        var phone = Start();
+        var phone = api.Start();
         Assert.Contains("[prompt] What Is Your User Id?", phone.Execute("tap Share Logs"));
         Assert.Contains("[choose] What company are you with?", phone.Execute("jsmith"));
         Assert.Contains("[alert] User Information Error", phone.Execute("Cancel"));
@@ -101,7 +91,7 @@ public sealed class PortalLogsBlazorTests(LocalApiFixture api)
     [Fact]
     public void The_blazor_host_page_applies_its_title_and_component_from_the_route_query()
     {
-        var phone = Start();
+        var phone = api.Start();
         phone.LogIn("jsmith", "Tech123!");
         phone.Execute("tap Log Out");
 

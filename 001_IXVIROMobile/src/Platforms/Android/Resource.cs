@@ -1,7 +1,9 @@
-// Stand-in for the Resource.designer.cs that the Android build generates from Resources/: the resource id of the drawable Resources/drawable/ixviro_ico_android.png.
 namespace IXVIRO.Mobile;
 
-/// <summary>Android resource ids of the app.</summary>
+/// <summary>
+/// Android resource ids of the app, as the Android build generates them from Resources/
+/// (Resource.designer.cs).
+/// </summary>
 public partial class Resource
 {
     /// <summary>Ids of the drawables.</summary>

@@ -14,6 +14,11 @@ public class Application : Context
         Interlocked.CompareExchange(ref s_current, this, null);
     }
 
+    /// <summary>Called when the application starts, before any of its activities or services is created.</summary>
+    public virtual void OnCreate()
+    {
+    }
+
     /// <summary>The application's context: the first Application created, made on first use if none was.</summary>
     public static Context Context
     {

@@ -6,28 +6,16 @@ namespace Android.App;
 /// <summary>A token for an intent that someone else may send on the app's behalf.</summary>
 public sealed class PendingIntent : Java.Lang.Object
 {
-    private PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+    private PendingIntent()
     {
-        Context = context;
-        RequestCode = requestCode;
-        Intent = intent;
-        Flags = flags;
     }
-
-    internal Context Context { get; }
-
-    internal int RequestCode { get; }
-
-    internal Intent Intent { get; }
-
-    internal PendingIntentFlags Flags { get; }
 
     /// <summary>A pending intent that starts the activity named by <paramref name="intent"/>.</summary>
     public static PendingIntent? GetActivity(Context? context, int requestCode, Intent intent, PendingIntentFlags flags)
     {
         ArgumentNullException.ThrowIfNull(context);
         ArgumentNullException.ThrowIfNull(intent);
-        return new PendingIntent(context, requestCode, intent, flags);
+        return new PendingIntent();
     }
 }
 

@@ -9,9 +9,7 @@ namespace Android.App;
 /// <summary>A component that runs without a screen; the app's ForeService derives from it.</summary>
 public abstract class Service : Context
 {
-    private int _foregroundId;
     private Notification? _foregroundNotification;
-    private ForegroundService _foregroundType;
 
     /// <summary>The channel a client binds to; null when binding is not allowed.</summary>
     public abstract IBinder? OnBind(Intent? intent);
@@ -24,7 +22,11 @@ public abstract class Service : Context
     public void StartForeground(int id, Notification notification)
         => StartForeground(id, notification, 0);
 
-    /// <summary>Makes the service a foreground service of the given type showing <paramref name="notification"/> under <paramref name="id"/>.</summary>
+    /// <summary>
+    /// Makes the service a foreground service of the given type showing
+    /// <paramref name="notification"/> under <paramref name="id"/>. As on Android 8 and later, a
+    /// notification on a channel that was never created is refused.
+    /// </summary>
     public void StartForeground(int id, Notification notification, [GeneratedEnum] ForegroundService foregroundServiceType)
     {
         if (id == 0)
@@ -32,9 +34,19 @@ public abstract class Service : Context
             // Android rejects id 0 for a foreground notification.
             throw new ArgumentException("The notification id must not be 0.", nameof(id));
         }
-        _foregroundId = id;
-        _foregroundNotification = notification ?? throw new ArgumentNullException(nameof(notification));
-        _foregroundType = foregroundServiceType;
+        ArgumentNullException.ThrowIfNull(notification);
+        NotificationManager.Instance.Show(notification);
+        _foregroundNotification = notification;
+    }
+
+    /// <summary>The service is stopped: its foreground notification goes away.</summary>
+    internal void Destroy()
+    {
+        if (_foregroundNotification is { } notification)
+        {
+            _foregroundNotification = null;
+            NotificationManager.Instance.Remove(notification);
+        }
     }
 }
 
