@@ -260,7 +260,14 @@ public sealed partial class PhoneHost
                     _ui.Invoke(() => { Pick(name, item); return 0; });
                     break;
                 }
-            case "item": _ui.Invoke(() => { SelectItem(int.Parse(rest, CultureInfo.InvariantCulture)); return 0; }); break;
+            case "item":
+                {
+                    // "item N" or "item L:N", item N of the page's list L.
+                    var parts = rest.Split(':');
+                    var l = parts.Length > 1 ? int.Parse(parts[0], CultureInfo.InvariantCulture) : 1;
+                    _ui.Invoke(() => { SelectItem(int.Parse(parts[^1], CultureInfo.InvariantCulture), l); return 0; });
+                    break;
+                }
             case "back": _ui.Enqueue(() => _ = Back()); break;
             case "draw":
                 {

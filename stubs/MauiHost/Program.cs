@@ -21,7 +21,7 @@ for (var i = 0; i < args.Length; i++)
 }
 
 var host = PhoneHost.Start(options);
-Console.WriteLine("[phone] ready: show, tap NAME|TEXT, type NAME TEXT, pick NAME ITEM, item N, back, hold NAME MS, draw NAME x,y ..., photo PATH, gps LAT LON, deny, grant, wait MS, quit");
+Console.WriteLine("[phone] ready: show, tap NAME|TEXT, type NAME TEXT, pick NAME ITEM, item [L:]N, back, hold NAME MS, draw NAME x,y ..., photo PATH, gps LAT LON, deny, grant, wait MS, quit");
 string? line;
 while (!host.Exited && (line = Console.ReadLine()) is not null && line.Trim() != "quit")
 {

@@ -81,7 +81,8 @@ public sealed partial class PhoneHost
                 yield return e;
     }
 
-    static string? Describe(Element e)
+    /// <summary>An element's line on the screen; a list is given its number (from 1) when it has one.</summary>
+    static string? Describe(Element e, int number = 0)
     {
         var name = NameOf(e) is { } n ? $" {n}" : "";
         return e switch
@@ -95,9 +96,10 @@ public sealed partial class PhoneHost
             Picker p => $"picker{name}: {(p.SelectedItem is { } s && p.ItemDisplayBinding is Binding b ? Display(s, b.Path) : p.SelectedItem?.ToString()) ?? "(none)"} of [{string.Join(" | ", PickerItems(p))}]",
             CheckBox c => $"checkbox{name}: {(c.IsChecked ? "on" : "off")}",
             Switch s => $"switch{name}: {(s.IsToggled ? "on" : "off")}",
-            ItemsView list => $"list{name}: {(list.ItemsSource as IEnumerable)?.Cast<object>().Count() ?? 0} item(s)",
+            ItemsView list => $"list{(number > 0 ? $" {number}" : "")}{name}: {(list.ItemsSource as IEnumerable)?.Cast<object>().Count() ?? 0} item(s)",
             GraphicsView => $"drawing{name}",
             WebView w => $"webview{name}: {HostWebViewHandler.Describe(w)}",
+            Image { Source: UriImageSource u } => $"image{name}: {u.Uri}",
             Image => null,
             ActivityIndicator a => a.IsRunning ? $"busy{name}" : null,
             _ => null
@@ -119,12 +121,13 @@ public sealed partial class PhoneHost
         var page = Visible(_window.Page!);
         var text = new StringBuilder($"== {page.Title ?? page.GetType().Name} ({page.GetType().Name})");
         int? item = null;
+        var lists = Lists(page);
         foreach (var (e, hidden, depth, i) in Walk(page))
         {
             if (i != item && i is not null)
                 text.Append($"\n  -- item {i}");
             item = i;
-            if (Describe(e) is { } line)
+            if (Describe(e, e is ItemsView l ? lists.IndexOf(l) + 1 : 0) is { } line)
                 text.Append('\n').Append(new string(' ', 2 + (i is null ? 0 : 2))).Append(line).Append(hidden ? " (hidden)" : "");
         }
         Log.Write(text.ToString());
@@ -222,11 +225,14 @@ public sealed partial class PhoneHost
         picker.SelectedIndex = index;
     }
 
-    /// <summary>Taps list item N (from 1) of the first list on the page.</summary>
-    void SelectItem(int n)
+    /// <summary>The page's visible lists in reading order: list 1, 2, ... of show and item.</summary>
+    List<ItemsView> Lists(Page page) => Walk(page).Select(c => c.Element).OfType<ItemsView>().Where(l => l.IsVisible).ToList();
+
+    /// <summary>Taps list item N (from 1) of the page's list L (the first unless named).</summary>
+    void SelectItem(int n, int l = 1)
     {
-        var list = Walk(Visible(_window.Page!)).Select(c => c.Element).OfType<ItemsView>().FirstOrDefault(l => l.IsVisible)
-            ?? throw new HostCommandException("no list on this page");
+        var list = Lists(Visible(_window.Page!)).ElementAtOrDefault(l - 1)
+            ?? throw new HostCommandException(l == 1 ? "no list on this page" : $"no list {l} on this page");
         var items = _items.For(list);
         if (n < 1 || n > items.Count)
             throw new HostCommandException($"the list has {items.Count} item(s)");

@@ -60,7 +60,7 @@ public sealed class EventsTests(LocalApiFixture api)
 
         var list = api.EventsOf(user).Execute("show");
 
-        Assert.Contains("list: 2 item(s)", list);
+        Assert.Contains("list 1: 2 item(s)", list);
         Assert.Contains($"label: Service Event #{events[1].ServiceEventNumber}", list);
         Assert.Contains("label: Location: Roadside", list);
         Assert.Contains("label: No service events assigned. (hidden)", list);

@@ -134,15 +134,16 @@ public sealed class PhotoTests(LocalApiFixture api)
     {
         var phone = LoggedIn();
         Upload(phone, Jpeg(64, 48, 1), Event(phone, 240104));
-        var page = Open(phone, 240104, (u, se, a) => new PictureCapturePage(u, se, a));
+        Open(phone, 240104, (u, se, a) => new PictureCapturePage(u, se, a));
         phone.Execute("tap Repair");
 
-        phone.OnUi(() => { page.ViewAttachmentCommand.Execute(page.SelectedAttachments[^1]); return 0; });
-        phone.WaitIdle();
+        Assert.Contains("list 2: 1 item(s)", phone.Execute("show"));
+        phone.Execute("item 2:1");
 
         var source = phone.OnUi(() => ((Image)((Grid)((ContentPage)phone.CurrentPage).Content).Children[0]).Source);
         Assert.IsType<ViewImagePage>(phone.CurrentPage);
         Assert.Equal(Attachments(240104, "RPPIC")[^1].Url, ((UriImageSource)source).Uri.ToString());
+        Assert.Contains($"image: {Attachments(240104, "RPPIC")[^1].Url}", phone.Execute("show"));
         using var http = new HttpClient();
         Assert.Equal(64, SKBitmap.Decode(http.GetByteArrayAsync(((UriImageSource)source).Uri).Result).Width);
     }
