@@ -85,7 +85,7 @@ public static class EventRoutes
                     Id = Guid.NewGuid(), FileName = file, Url = url, PrintedName = dto.PrintedName, DateSigned = DateTimeOffset.UtcNow
                 };
                 e.Signature = signature;
-                AddAttachment(e, new AttachmentDto { Id = Guid.NewGuid(), ServiceEventId = e.ServiceEventId, TypeCode = "SIGN", Url = url, ThumbnailUrl = url, CreateDate = signature.DateSigned });
+                AddAttachment(e, new AttachmentDto { Id = Guid.NewGuid(), TypeCode = "SIGN", Url = url, ThumbnailUrl = url, CreateDate = signature.DateSigned });
                 return Ok(signature);
             }
         });
@@ -119,7 +119,7 @@ public static class EventRoutes
                     : $"{req.BaseUrl()}/files/{store.SaveFile(thumbBytes, form["ThumbnailFileName"].FirstOrDefault() ?? thumb!.FileName)}";
                 var attachment = new AttachmentDto
                 {
-                    Id = Guid.NewGuid(), ServiceEventId = eventId, TypeCode = type.Code, Url = url, ThumbnailUrl = thumbUrl, CreateDate = DateTimeOffset.UtcNow
+                    Id = Guid.NewGuid(), TypeCode = type.Code, Url = url, ThumbnailUrl = thumbUrl, CreateDate = DateTimeOffset.UtcNow
                 };
                 AddAttachment(e, attachment);
                 return Ok(attachment);
@@ -318,8 +318,8 @@ public static class ProblemPatch
         o.FirstOrDefault(kv => kv.Key.Equals(name, StringComparison.OrdinalIgnoreCase)).Value;
 
     /// <summary>
-    /// Copies the names, codes and values of the problem's cause, work, disposition and position;
-    /// an id that is in no lookup list is an error.
+    /// Copies the names, codes and values of the problem's cause, work and position, and its
+    /// disposition's name; an id that is in no lookup list is an error.
     /// </summary>
     private static string? Describe(ProblemDto p, Store store)
     {
@@ -333,7 +333,7 @@ public static class ProblemPatch
         if (p.PositionId is { } pos && pos != Guid.Empty && position is null) return $"Unknown position {pos}.";
         (p.CauseName, p.CauseCode, p.CauseValue) = (cause?.Name, cause?.Code, cause?.Value);
         (p.WorkName, p.WorkCode, p.WorkValue) = (work?.Name, work?.Code, work?.Value);
-        (p.PartDispositionName, p.PartDispositionCode, p.PartDispositionValue) = (disposition?.Name, disposition?.Code, disposition?.Code);
+        p.PartDispositionName = disposition?.Name!;
         (p.PositionName, p.PositionCode, p.PositionValue) = (position?.Name, position?.Code, position?.Value);
         return null;
     }

@@ -60,6 +60,7 @@ public class ServiceEventRecord : TechnicianServiceEventDto
     public string? DriverName { get; set; }
     public long? DriverPhone { get; set; }
     public string? LocationAddress { get; set; }
+    public string? LocationTypeCode { get; set; }
     public string ServiceEventOriginationTypeCode { get; set; } = "CALL";
     public bool IsImportantCustomerNotes { get; set; }
     public byte PriorityLevel { get; set; }
@@ -137,11 +138,6 @@ public class Store
 
     public UserProfileDto Profile(UserRecord u) => new()
     {
-        Id = u.Id,
-        UserName = u.UserName,
-        FirstName = u.FirstName,
-        LastName = u.LastName,
-        EmployeeNumber = u.EmployeeNumber,
         Companies = u.Companies.Select(FindCompany).OfType<CompanyRecord>().Select(c => new UserCompanyDto
         {
             Id = Guid.NewGuid(), UserId = u.Id, CompanyId = c.Id, CompanyNumber = c.Number,
@@ -190,7 +186,7 @@ public class Store
             IsVoid = !e.IsActive,
             EstimatedTimeArrival = e.EstimatedTimeArrival,
             ScheduledDateTime = e.ScheduledDateTime,
-            LocationTypeCode = e.Location?.TypeCode,
+            LocationTypeCode = e.LocationTypeCode,
             LocationAddress = e.LocationAddress
         };
     }

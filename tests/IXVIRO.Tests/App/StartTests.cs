@@ -74,7 +74,7 @@ public sealed class StartTests(LocalApiFixture api)
 
         Assert.Contains("== Technician Home", phone.Execute("show"));
         Assert.NotNull(await SecureStorage.Default.GetAsync("refresh_token"));
-        Assert.Contains("jsmith", await SecureStorage.Default.GetAsync("user_profile"));
+        Assert.Contains("\"Tech\"", await SecureStorage.Default.GetAsync("user_profile"));
     }
 
     [Fact]

@@ -8,7 +8,6 @@ namespace IXVIRO.Common.Models.DTOs
     public class AttachmentDto
     {
         public Guid Id { get; set; }
-        public Guid ServiceEventId { get; set; }
         public string? TypeCode { get; set; }
         public string? Url { get; set; }
         public string? ThumbnailUrl { get; set; }

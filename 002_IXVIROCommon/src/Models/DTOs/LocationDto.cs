@@ -1,5 +1,3 @@
-using System;
-
 namespace IXVIRO.Common.Models.DTOs
 {
     /// <summary>
@@ -7,9 +5,6 @@ namespace IXVIRO.Common.Models.DTOs
     /// </summary>
     public class LocationDto
     {
-        public Guid Id { get; set; }
-        public string? Name { get; set; }
-        public string? TypeCode { get; set; }
         public string? TypeName { get; set; }
     }
 }

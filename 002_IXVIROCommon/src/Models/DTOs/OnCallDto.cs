@@ -197,52 +197,17 @@ namespace IXVIRO.Common.Models.DTOs
 
     public class OnCallAddressDto
     {
-        [JsonPropertyName("street")]
-        public string? Street { get; set; }
-
-        [JsonPropertyName("city")]
-        public string? City { get; set; }
-
-        [JsonPropertyName("state")]
-        public string? State { get; set; }
-
-        [JsonPropertyName("zip")]
-        public string? Zip { get; set; }
     }
 
     public class OnCallLabelsDto
     {
-        [JsonPropertyName("storeNumber")]
-        public string? StoreNumber { get; set; }
-
-        [JsonPropertyName("name")]
-        public string? Name { get; set; }
     }
 
     public class OnCallDirectoryEntryDto
     {
-        [JsonPropertyName("name")]
-        public string? Name { get; set; }
-
-        [JsonPropertyName("phone")]
-        public string? Phone { get; set; }
-
-        [JsonPropertyName("email")]
-        public string? Email { get; set; }
-
-        [JsonPropertyName("_id")]
-        public string? _id { get; set; }
     }
 
     public class OnCallCreatedByDto
     {
-        [JsonPropertyName("name")]
-        public string? Name { get; set; }
-
-        [JsonPropertyName("email")]
-        public string? Email { get; set; }
-
-        [JsonPropertyName("_id")]
-        public string? _id { get; set; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace IXVIRO.Common.Models.DTOs
 {
     /// <summary>
@@ -7,7 +5,6 @@ namespace IXVIRO.Common.Models.DTOs
     /// </summary>
     public class ProblemDamageDto
     {
-        public Guid Id { get; set; }
         public string Name { get; set; } = null!;
         public string? Code { get; set; }
     }

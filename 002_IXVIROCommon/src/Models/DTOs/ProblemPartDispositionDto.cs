@@ -9,6 +9,5 @@ namespace IXVIRO.Common.Models.DTOs
     {
         public Guid Id { get; set; }
         public string Name { get; set; } = null!;
-        public string? Code { get; set; }
     }
 }
