@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui;
-using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -46,7 +45,6 @@ public static class MauiProgram
         builder.Services.AddSingleton<IEnvironmentService, EnvironmentService>();
         builder.Services.AddSingleton<ITokenService, TokenService>();
         builder.Services.AddSingleton<AuthStateProvider>();
-        builder.Services.AddSingleton<AuthenticationStateProvider>(sp => sp.GetRequiredService<AuthStateProvider>());
         builder.Services.AddSingleton<IAuthService, AuthService>();
         builder.Services.AddSingleton<IRootNavigator, RootNavigator>();
         builder.Services.AddSingleton<IAlertService, AlertService>();
@@ -56,8 +54,7 @@ public static class MauiProgram
 
         // The API client and the token refresh client both follow the selected environment.
         builder.Services.AddTransient<BearerTokenHandler>();
-        // The checked-in client (Refit/Implementation) carries the name an older Refit looked up,
-        // so it is created here over Refit's request builder instead of being found by name.
+        // The checked-in client (Refit/Implementation), created over Refit's request builder.
         var generatedClient = Type.GetType("Refit.Implementation.Generated+IXVIROMobileInterfacesIIxviroApi")!;
         builder.Services.AddHttpClient(nameof(IIxviroApi), (sp, c) => c.BaseAddress = new Uri(sp.GetRequiredService<IEnvironmentService>().BaseApiUrl))
             .AddHttpMessageHandler<BearerTokenHandler>()

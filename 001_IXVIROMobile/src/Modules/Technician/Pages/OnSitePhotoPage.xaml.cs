@@ -87,10 +87,10 @@ public partial class OnSitePhotoPage : ContentPage
             else if (choice == "Take photo")
                 photo = await MediaPicker.CapturePhotoAsync(new MediaPickerOptions { Title = $"OnSite-{DateTime.UtcNow:yyyyMMdd_HHmmss}.jpg" });
 
-            // photo stays null when the sheet is cancelled or the picker returns nothing; it is
-            // still passed to the uploader, so any null handling rests there.
             IsUploading = true;
             OnPropertyChanged(nameof(IsUploading));
+            // photo stays null when the sheet is cancelled or the picker returns nothing; it is
+            // still passed to the uploader, so any null handling rests there.
             await _uploader.UploadPhotoAsync(
                 photo,
                 typeCode: _onSiteType.Code,

@@ -1,5 +1,5 @@
-// Breadcrumb/wizard code of another screen (step wizard), moved here unchanged from
-// RepairDetailPage.3.xaml.cs. Kept out of the build: it needs types nothing here defines.
+// Breadcrumb/wizard code of another screen (step wizard). Out of the build: it needs types
+// nothing here defines.
 using CommunityToolkit.Maui.Core.Extensions;
 using IXVIRO.Common;
 using IXVIRO.Common.Models.DTOs;

@@ -91,7 +91,7 @@ public partial class RepairDetailPage : ContentPage
         IsBusy = false;
     }
 
-    // Older loader, no longer called: it needs API IIxviroApi lacks (tread patterns, manufacturers,
+    // Out of the build: this loader needs API IIxviroApi lacks (tread patterns, manufacturers,
     // per-event problem lists) and ProblemViewModel members that do not exist; InitData loads the page.
 #if false
     private async Task LoadDropdownsAndProblems(TechnicianServiceEventDto se)
