@@ -1,4 +1,4 @@
-// Stand-in for the IXVIRO back end's field-service API: config, GPS, service events, technician details, problems and attachments.
+// Stand-in for the IXVIRO back end's field-service API: service events, technician details, problems and attachments.
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -13,25 +13,6 @@ public static class EventRoutes
     public static void MapEventRoutes(this WebApplication app)
     {
         var api = app.MapGroup("/api/v1").RequireUser();
-
-        api.MapGet("/Admin/AppAreaConfig", (string code, Store store) =>
-        {
-            lock (store.Lock)
-                return store.Data.AppAreaConfigs
-                    .Where(c => c.Code.Equals(code, StringComparison.OrdinalIgnoreCase))
-                    .Select(c => new ConfigDto(c.Name, c.ConfigValue)).ToList();
-        });
-
-        api.MapPost("/Gps", (GpsLocationCreateRequest req, Store store) =>
-        {
-            lock (store.Lock)
-            {
-                if (req.EntityRoleTypeCode == "SE" && store.FindEvent(req.EntityId) is null)
-                    return Fail<bool>($"Service event {req.EntityId} not found.");
-                store.GpsRecords.Add(req);
-                return Ok(true);
-            }
-        });
 
         api.MapGet("/ServiceEvent/ServiceEventSummaryList", (string technicianNumber, string companyCode, Store store) =>
         {

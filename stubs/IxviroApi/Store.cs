@@ -32,13 +32,6 @@ public class UserRecord
     public string FullName => $"{FirstName} {LastName}";
 }
 
-public class AppAreaConfigRecord
-{
-    public string Code { get; set; } = "";
-    public string Name { get; set; } = "";
-    public string ConfigValue { get; set; } = "";
-}
-
 public class SecretRecord
 {
     public string Name { get; set; } = "";
@@ -80,7 +73,6 @@ public class SeedData
     public List<RoleRecord> Roles { get; set; } = new();
     public List<UserRecord> Users { get; set; } = new();
     public Dictionary<string, string> StatusTypes { get; set; } = new();
-    public List<AppAreaConfigRecord> AppAreaConfigs { get; set; } = new();
     public List<AttachmentTypeDto> AttachmentTypes { get; set; } = new();
     public List<ProblemCauseDto> ProblemCauses { get; set; } = new();
     public List<ProblemWorkDto> ProblemWorks { get; set; } = new();
@@ -108,7 +100,6 @@ public class Store
     public string FilesFolder => Path.Combine(DataFolder, "files");
     public string LogsFolder => Path.Combine(DataFolder, "logs");
 
-    public List<GpsLocationCreateRequest> GpsRecords { get; } = new();
     public List<LegacyLocation> LegacyLocations { get; } = new();
     public List<ErrorLogEntry> ErrorLogs { get; } = new();
     public Dictionary<string, RefreshGrant> RefreshTokens { get; } = new();

@@ -12,9 +12,6 @@ sealed class Dialog(Action<string> answer)
 
 public sealed partial class PhoneHost
 {
-    /// <summary>True while a dialog waits for the person's answer.</summary>
-    public bool DialogOpen => _dialog is not null;
-
     Task<bool> OnAlert(Page page, AlertArguments args)
     {
         var result = new TaskCompletionSource<bool>();

@@ -12,13 +12,11 @@ public class PlatformBitmapExportContext : BitmapExportContext
     private readonly SKBitmap _bitmap;
     private readonly SKCanvas _skCanvas;
     private readonly SkiaBitmapCanvas _canvas;
-    private readonly bool _disposeCanvas;
-    private bool _disposed;
 
     /// <summary>
     /// A bitmap of <paramref name="width"/> x <paramref name="height"/> units at
     /// <paramref name="displayScale"/> pixels per unit; <paramref name="useHighQuality"/> turns on
-    /// anti-aliasing; <paramref name="disposeCanvas"/> frees the canvas with the context.
+    /// anti-aliasing.
     /// </summary>
     public PlatformBitmapExportContext(int width, int height, float displayScale, int dpi, bool useHighQuality, bool disposeCanvas)
         : base(width, height, dpi)
@@ -39,18 +37,10 @@ public class PlatformBitmapExportContext : BitmapExportContext
         _skCanvas.Clear(SKColors.Transparent);
         _skCanvas.Scale(displayScale);
         _canvas = new SkiaBitmapCanvas(_skCanvas, displayScale, useHighQuality);
-        _disposeCanvas = disposeCanvas;
     }
 
     /// <summary>The canvas drawing into the bitmap.</summary>
-    public override ICanvas Canvas
-    {
-        get
-        {
-            ObjectDisposedException.ThrowIf(_disposed, this);
-            return _canvas;
-        }
-    }
+    public override ICanvas Canvas => _canvas;
 
     /// <summary>Not available in this stand-in: the app exports through WriteToStream.</summary>
     public override IImage Image =>
@@ -60,27 +50,9 @@ public class PlatformBitmapExportContext : BitmapExportContext
     public override void WriteToStream(Stream stream)
     {
         ArgumentNullException.ThrowIfNull(stream);
-        ObjectDisposedException.ThrowIf(_disposed, this);
         _skCanvas.Flush();
         using var data = _bitmap.Encode(SKEncodedImageFormat.Png, 100)
             ?? throw new InvalidOperationException("PNG encoding failed.");
         data.SaveTo(stream);
-    }
-
-    /// <summary>Frees the bitmap, and the canvas when the context was made with disposeCanvas.</summary>
-    public override void Dispose()
-    {
-        if (_disposed)
-        {
-            return;
-        }
-        _disposed = true;
-        if (_disposeCanvas)
-        {
-            _canvas.Dispose();
-        }
-        _skCanvas.Dispose();
-        _bitmap.Dispose();
-        base.Dispose();
     }
 }

@@ -9,7 +9,7 @@ namespace Microsoft.Maui.Graphics.Platform;
 /// ICanvas on a SkiaSharp canvas. Strokes and fills start black, the stroke 1 unit wide with
 /// butt ends, as a MAUI canvas does. Members the app does not use throw NotSupportedException.
 /// </summary>
-internal sealed class SkiaBitmapCanvas : ICanvas, IDisposable
+internal sealed class SkiaBitmapCanvas : ICanvas
 {
     private readonly SKCanvas _canvas;
     private readonly SKPaint _stroke;
@@ -57,12 +57,6 @@ internal sealed class SkiaBitmapCanvas : ICanvas, IDisposable
 
     public void FillRectangle(float x, float y, float width, float height) =>
         _canvas.DrawRect(SKRect.Create(x, y, width, height), _fill);
-
-    public void Dispose()
-    {
-        _stroke.Dispose();
-        _fill.Dispose();
-    }
 
     // A null colour draws nothing, as in MAUI's canvases.
     private static SKColor ToSkia(Color? color) => color is null

@@ -50,7 +50,7 @@ public sealed class Bitmap : Java.Lang.Object
 
     /// <summary>
     /// Encodes the bitmap to <paramref name="stream"/> in <paramref name="format"/> at
-    /// <paramref name="quality"/> (0-100; PNG ignores it). True when it was written.
+    /// <paramref name="quality"/> (0-100). True when it was written.
     /// </summary>
     public bool Compress(Bitmap.CompressFormat format, int quality, Stream stream)
     {
@@ -140,9 +140,6 @@ public sealed class Bitmap : Java.Lang.Object
 
         /// <summary>JPEG, lossy at the given quality.</summary>
         public static CompressFormat Jpeg { get; } = new(SKEncodedImageFormat.Jpeg);
-
-        /// <summary>PNG, lossless; quality is ignored.</summary>
-        public static CompressFormat Png { get; } = new(SKEncodedImageFormat.Png);
 
         /// <summary>WebP, lossy at the given quality.</summary>
         public static CompressFormat Webp { get; } = new(SKEncodedImageFormat.Webp);
