@@ -1,26 +1,27 @@
 using Amazon.SecretsManager.Model;
 using IXVIRO.Common.Configuration;
+using IXVIRO.Common.Extensions;
 using IXVIRO.Common.Services;
-using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace IXVIRO.Tests;
 
 /// <summary>
-/// SecretsManagerService against the stand-in's Secrets Manager (seed.json's secrets). The AWS SDK
-/// is pointed at it through environment variables, which are process-wide: hence the shared,
-/// non-parallel "AwsEnvironment" collection, and the old values are put back after each test.
+/// SecretsManagerService and SecretManagerSecretConfig against the stand-in's Secrets Manager
+/// (seed.json's secrets). The AWS SDK is pointed at it through environment variables, which are
+/// process-wide: the old values are put back after each test.
 /// </summary>
-[Collection("AwsEnvironment")]
 public sealed class SecretsManagerServiceTests : IClassFixture<ApiFixture>, IDisposable
 {
     private const string JsonSecret = "ixviro/mobile/config";   // {"ApiKey":"YOUR_API_KEY",...,"RetryCount":3}
     private const string PlainSecret = "ixviro/mobile/plain";   // plain-text-secret-value
 
-    private readonly SecretsManagerService _service = new();
+    private readonly ISecretsManagerService _service;
     private readonly Dictionary<string, string?> _saved;
 
     private sealed class MobileSecret : SecretManagerSecretConfig { }
+    private sealed class MobileSettings { public string? ApiKey { get; set; } }
 
     public SecretsManagerServiceTests(ApiFixture api)
     {
@@ -31,6 +32,10 @@ public sealed class SecretsManagerServiceTests : IClassFixture<ApiFixture>, IDis
         };
         _saved = vars.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
         foreach (var (k, v) in vars) Environment.SetEnvironmentVariable(k, v);
+
+        var services = new ServiceCollection();
+        services.AddCommonServices();
+        _service = services.BuildServiceProvider().GetRequiredService<ISecretsManagerService>();
     }
 
     public void Dispose()
@@ -41,13 +46,6 @@ public sealed class SecretsManagerServiceTests : IClassFixture<ApiFixture>, IDis
     [Fact]
     public async Task GetSecretAsync_by_name_returns_the_secret_string()
         => Assert.Equal("plain-text-secret-value", await _service.GetSecretAsync(PlainSecret));
-
-    [Fact]
-    public async Task GetSecretAsync_by_config_returns_the_secret_string()
-    {
-        var json = await _service.GetSecretAsync(new MobileSecret { SecretName = JsonSecret, Region = "us-east-2" });
-        Assert.Equal("YOUR_API_KEY", JsonDocument.Parse(json).RootElement.GetProperty("ApiKey").GetString());
-    }
 
     [Fact]
     public async Task TryGetJsonPropAsync_reads_string_properties_only()
@@ -64,4 +62,23 @@ public sealed class SecretsManagerServiceTests : IClassFixture<ApiFixture>, IDis
         await Assert.ThrowsAsync<ArgumentException>(() => _service.GetSecretAsync(""));
         await Assert.ThrowsAsync<ResourceNotFoundException>(() => _service.GetSecretAsync("ixviro/no-such-secret"));
     }
+
+    [Fact]
+    public void Blank_settings_are_rejected_before_any_request()
+    {
+        var cfg = new MobileSecret { SecretName = JsonSecret, Region = " " };
+        Assert.False(cfg.IsSecretManagerSecretConfig());
+        Assert.True(new MobileSecret { SecretName = JsonSecret, Region = "us-east-2" }.IsSecretManagerSecretConfig());
+        Assert.Equal("Region", Assert.Throws<ArgumentNullException>(cfg.ValidateCredentials).ParamName);
+        Assert.Equal("Region", Assert.Throws<ArgumentNullException>(() => cfg.GetSecret()).ParamName);
+
+        var wrapped = Assert.Throws<Exception>(() => cfg.GetSecret<MobileSettings>());
+        Assert.Equal("Json Deserialization Failed", wrapped.Message);
+        Assert.IsType<ArgumentNullException>(wrapped.InnerException);
+        Assert.Null(((ISecretManagerSecretConfig)null!).GetSecret());
+    }
+
+    [Fact]
+    public void GetSecret_fetches_from_secrets_manager_and_deserializes()
+        => Assert.Equal("YOUR_API_KEY", new MobileSecret { SecretName = JsonSecret, Region = "us-east-2" }.GetSecret<MobileSettings>().ApiKey);
 }

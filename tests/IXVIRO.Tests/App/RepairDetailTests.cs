@@ -35,6 +35,8 @@ public sealed class RepairDetailTests(LocalApiFixture api)
     {
         var (phone, se) = OpenRepairDetail();
         Fill(phone);
+        phone.Execute("type \"Valve@2\" TR-571");
+        phone.Execute("type \"DOT On@2\" 4711");
 
         Assert.Contains("[alert] Saved: Repair details saved.", phone.Execute("tap Save"));
         phone.Execute("OK");
@@ -44,6 +46,12 @@ public sealed class RepairDetailTests(LocalApiFixture api)
         var saved = se.RepairDetail!;
         Assert.Equal(("08:15", "09:40", "412345"), (saved.RollTime, saved.TimeOfArrival, saved.Odometer));
         Assert.Equal(["Michelin", "Michelin"], se.ProblemTechnicianDetail!.Select(d => d.Make));
+        var problem = se.Problems!.First();
+        var data = api.Store.Data;
+        Assert.Equal(data.ProblemCauses.Single(c => c.Name == "PUNCTURE").Id, problem.CauseId);
+        Assert.Equal(data.ProblemWorks.Single(c => c.Name == "Replace").Id, problem.WorkId);
+        Assert.Equal(data.ProblemPartDispositions.Single(c => c.Name == "Scrap").Id, problem.PartDispositionId);
+        Assert.Equal(("TR-571", "4711", "16"), (problem.Valve, problem.DotOn, problem.Ply));
 
         se.StatusTypeCode = "6"; // the office sends the event back to the technician
         phone.Execute("back");
@@ -71,24 +79,5 @@ public sealed class RepairDetailTests(LocalApiFixture api)
         Assert.Null(se.RepairDetail);
         Assert.Empty(se.ProblemTechnicianDetail ?? []);
         Assert.Equal("6", se.StatusTypeCode);
-    }
-
-    [Fact]
-    public void Each_problem_is_patched_with_its_cause_work_disposition_and_tire_fields()
-    {
-        var (phone, se) = OpenRepairDetail();
-        Fill(phone);
-        phone.Execute("type \"Valve@2\" TR-571");
-        phone.Execute("type \"DOT On@2\" 4711");
-
-        phone.Execute("tap Save");
-        phone.Execute("OK");
-
-        var problem = se.Problems!.First();
-        var data = api.Store.Data;
-        Assert.Equal(data.ProblemCauses.Single(c => c.Name == "PUNCTURE").Id, problem.CauseId);
-        Assert.Equal(data.ProblemWorks.Single(c => c.Name == "Replace").Id, problem.WorkId);
-        Assert.Equal(data.ProblemPartDispositions.Single(c => c.Name == "Scrap").Id, problem.PartDispositionId);
-        Assert.Equal(("TR-571", "4711", "16"), (problem.Valve, problem.DotOn, problem.Ply));
     }
 }

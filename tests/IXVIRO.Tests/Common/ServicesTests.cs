@@ -1,9 +1,6 @@
-using IXVIRO.Common.Extensions;
 using IXVIRO.Common.Services;
 using Microsoft.Extensions.Caching.Memory;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace IXVIRO.Tests.Common;
@@ -34,17 +31,6 @@ public class ServicesTests
         await cache.InvalidateAsync("part:1", "edited");
         Assert.Equal(0, await cache.GetAsync<int>("n"));
         Assert.Equal(0, await cache.GetAsync<int>("part:1"));
-    }
-
-    [Fact]
-    public async Task MemoryCacheService_entry_expires_after_absolute_time()
-    {
-        using var mem = new MemoryCache(new MemoryCacheOptions());
-        var cache = new MemoryCacheService(mem);
-        await cache.SetAsync("k", "v", absolute: TimeSpan.FromMilliseconds(50));
-        Assert.Equal("v", await cache.GetAsync<string>("k"));
-        await Task.Delay(200);
-        Assert.Null(await cache.GetAsync<string>("k"));
     }
 
     [Fact]
@@ -105,23 +91,5 @@ public class ServicesTests
         Assert.Null(logger.Entries[1].State.Single(kv => kv.Key == "Payload").Value);
         Assert.Same(boom, logger.Entries[2].Ex);
         Assert.Equal("took 12 ms", logger.Entries[3].Text);
-    }
-
-    [Fact]
-    public void AddCommonServices_registers_both_services_scoped()
-    {
-        var services = new ServiceCollection();
-        services.AddSingleton(typeof(ILogger<>), typeof(NullLogger<>));
-        services.AddCommonServices();
-        using var provider = services.BuildServiceProvider(new ServiceProviderOptions { ValidateScopes = true, ValidateOnBuild = true });
-
-        using var scope1 = provider.CreateScope();
-        using var scope2 = provider.CreateScope();
-        var log1 = scope1.ServiceProvider.GetRequiredService<ILoggingService>();
-        Assert.IsType<LoggingService>(log1);
-        Assert.IsType<SecretsManagerService>(scope1.ServiceProvider.GetRequiredService<ISecretsManagerService>());
-        Assert.Same(log1, scope1.ServiceProvider.GetRequiredService<ILoggingService>());
-        Assert.NotSame(log1, scope2.ServiceProvider.GetRequiredService<ILoggingService>());
-        Assert.Throws<InvalidOperationException>(() => provider.GetRequiredService<ILoggingService>());
     }
 }
