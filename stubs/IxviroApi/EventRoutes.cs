@@ -1,4 +1,4 @@
-// Stand-in for the IXVIRO back end's field-service API: config, GPS, service events, technician details, problems and attachments.
+// Stand-in for the IXVIRO back end's field-service API: service events, technician details, problems and attachments.
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -13,25 +13,6 @@ public static class EventRoutes
     public static void MapEventRoutes(this WebApplication app)
     {
         var api = app.MapGroup("/api/v1").RequireUser();
-
-        api.MapGet("/Admin/AppAreaConfig", (string code, Store store) =>
-        {
-            lock (store.Lock)
-                return store.Data.AppAreaConfigs
-                    .Where(c => c.Code.Equals(code, StringComparison.OrdinalIgnoreCase))
-                    .Select(c => new ConfigDto(c.Name, c.ConfigValue)).ToList();
-        });
-
-        api.MapPost("/Gps", (GpsLocationCreateRequest req, Store store) =>
-        {
-            lock (store.Lock)
-            {
-                if (req.EntityRoleTypeCode == "SE" && store.FindEvent(req.EntityId) is null)
-                    return Fail<bool>($"Service event {req.EntityId} not found.");
-                store.GpsRecords.Add(req);
-                return Ok(true);
-            }
-        });
 
         api.MapGet("/ServiceEvent/ServiceEventSummaryList", (string technicianNumber, string companyCode, Store store) =>
         {
@@ -85,7 +66,7 @@ public static class EventRoutes
                     Id = Guid.NewGuid(), FileName = file, Url = url, PrintedName = dto.PrintedName, DateSigned = DateTimeOffset.UtcNow
                 };
                 e.Signature = signature;
-                AddAttachment(e, new AttachmentDto { Id = Guid.NewGuid(), ServiceEventId = e.ServiceEventId, TypeCode = "SIGN", Url = url, ThumbnailUrl = url, CreateDate = signature.DateSigned });
+                AddAttachment(e, new AttachmentDto { Id = Guid.NewGuid(), TypeCode = "SIGN", Url = url, ThumbnailUrl = url, CreateDate = signature.DateSigned });
                 return Ok(signature);
             }
         });
@@ -119,7 +100,7 @@ public static class EventRoutes
                     : $"{req.BaseUrl()}/files/{store.SaveFile(thumbBytes, form["ThumbnailFileName"].FirstOrDefault() ?? thumb!.FileName)}";
                 var attachment = new AttachmentDto
                 {
-                    Id = Guid.NewGuid(), ServiceEventId = eventId, TypeCode = type.Code, Url = url, ThumbnailUrl = thumbUrl, CreateDate = DateTimeOffset.UtcNow
+                    Id = Guid.NewGuid(), TypeCode = type.Code, Url = url, ThumbnailUrl = thumbUrl, CreateDate = DateTimeOffset.UtcNow
                 };
                 AddAttachment(e, attachment);
                 return Ok(attachment);
@@ -318,8 +299,8 @@ public static class ProblemPatch
         o.FirstOrDefault(kv => kv.Key.Equals(name, StringComparison.OrdinalIgnoreCase)).Value;
 
     /// <summary>
-    /// Copies the names, codes and values of the problem's cause, work, disposition and position;
-    /// an id that is in no lookup list is an error.
+    /// Copies the names, codes and values of the problem's cause, work and position, and its
+    /// disposition's name; an id that is in no lookup list is an error.
     /// </summary>
     private static string? Describe(ProblemDto p, Store store)
     {
@@ -333,7 +314,7 @@ public static class ProblemPatch
         if (p.PositionId is { } pos && pos != Guid.Empty && position is null) return $"Unknown position {pos}.";
         (p.CauseName, p.CauseCode, p.CauseValue) = (cause?.Name, cause?.Code, cause?.Value);
         (p.WorkName, p.WorkCode, p.WorkValue) = (work?.Name, work?.Code, work?.Value);
-        (p.PartDispositionName, p.PartDispositionCode, p.PartDispositionValue) = (disposition?.Name, disposition?.Code, disposition?.Code);
+        p.PartDispositionName = disposition?.Name!;
         (p.PositionName, p.PositionCode, p.PositionValue) = (position?.Name, position?.Code, position?.Value);
         return null;
     }

@@ -32,13 +32,6 @@ public class UserRecord
     public string FullName => $"{FirstName} {LastName}";
 }
 
-public class AppAreaConfigRecord
-{
-    public string Code { get; set; } = "";
-    public string Name { get; set; } = "";
-    public string ConfigValue { get; set; } = "";
-}
-
 public class SecretRecord
 {
     public string Name { get; set; } = "";
@@ -60,6 +53,7 @@ public class ServiceEventRecord : TechnicianServiceEventDto
     public string? DriverName { get; set; }
     public long? DriverPhone { get; set; }
     public string? LocationAddress { get; set; }
+    public string? LocationTypeCode { get; set; }
     public string ServiceEventOriginationTypeCode { get; set; } = "CALL";
     public bool IsImportantCustomerNotes { get; set; }
     public byte PriorityLevel { get; set; }
@@ -79,7 +73,6 @@ public class SeedData
     public List<RoleRecord> Roles { get; set; } = new();
     public List<UserRecord> Users { get; set; } = new();
     public Dictionary<string, string> StatusTypes { get; set; } = new();
-    public List<AppAreaConfigRecord> AppAreaConfigs { get; set; } = new();
     public List<AttachmentTypeDto> AttachmentTypes { get; set; } = new();
     public List<ProblemCauseDto> ProblemCauses { get; set; } = new();
     public List<ProblemWorkDto> ProblemWorks { get; set; } = new();
@@ -107,7 +100,6 @@ public class Store
     public string FilesFolder => Path.Combine(DataFolder, "files");
     public string LogsFolder => Path.Combine(DataFolder, "logs");
 
-    public List<GpsLocationCreateRequest> GpsRecords { get; } = new();
     public List<LegacyLocation> LegacyLocations { get; } = new();
     public List<ErrorLogEntry> ErrorLogs { get; } = new();
     public Dictionary<string, RefreshGrant> RefreshTokens { get; } = new();
@@ -137,11 +129,6 @@ public class Store
 
     public UserProfileDto Profile(UserRecord u) => new()
     {
-        Id = u.Id,
-        UserName = u.UserName,
-        FirstName = u.FirstName,
-        LastName = u.LastName,
-        EmployeeNumber = u.EmployeeNumber,
         Companies = u.Companies.Select(FindCompany).OfType<CompanyRecord>().Select(c => new UserCompanyDto
         {
             Id = Guid.NewGuid(), UserId = u.Id, CompanyId = c.Id, CompanyNumber = c.Number,
@@ -190,7 +177,7 @@ public class Store
             IsVoid = !e.IsActive,
             EstimatedTimeArrival = e.EstimatedTimeArrival,
             ScheduledDateTime = e.ScheduledDateTime,
-            LocationTypeCode = e.Location?.TypeCode,
+            LocationTypeCode = e.LocationTypeCode,
             LocationAddress = e.LocationAddress
         };
     }
