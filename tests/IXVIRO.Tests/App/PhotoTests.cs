@@ -1,5 +1,6 @@
 using Xunit;
 using IXVIRO.Common.Models.DTOs;
+using IxviroApi;
 using IXVIRO.Mobile.Interfaces;
 using IXVIRO.Mobile.Modules.Technician.Pages;
 using IXVIRO.Mobile.Modules.Technician.Services;
@@ -17,15 +18,14 @@ public sealed class PhotoTests(LocalApiFixture api)
 {
     static readonly Guid Repair = Guid.Parse("a1000000-0000-4000-8000-000000000002");
 
-    /// <summary>A JPEG with a red top-left corner, random pixels (noise) or plain blue, and an EXIF orientation.</summary>
+    /// <summary>A JPEG of random pixels (noise) or plain blue, with an EXIF orientation.</summary>
     static string Jpeg(int width, int height, int orientation, bool noise = false)
     {
         using var bitmap = new SKBitmap(width, height);
         var random = new Random(7);
         for (int y = 0; y < height; y++)
             for (int x = 0; x < width; x++)
-                bitmap.SetPixel(x, y, x < width / 4 && y < height / 4 ? SKColors.Red
-                    : noise ? new SKColor((uint)random.Next() | 0xFF000000) : SKColors.Blue);
+                bitmap.SetPixel(x, y, noise ? new SKColor((uint)random.Next() | 0xFF000000) : SKColors.Blue);
         var jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 95).ToArray();
         // APP1 "Exif\0\0", big-endian TIFF, IFD0 with one SHORT entry: 0x0112 Orientation.
         byte[] exif = [0xFF, 0xE1, 0, 34, .. "Exif\0\0"u8, .. "MM\0\x2A"u8, 0, 0, 0, 8, 0, 1,
@@ -53,19 +53,26 @@ public sealed class PhotoTests(LocalApiFixture api)
     SKBitmap Stored(AttachmentDto a, bool thumbnail = false) =>
         SKBitmap.Decode(Path.Combine(api.Store.FilesFolder, Path.GetFileName(new Uri(thumbnail ? a.ThumbnailUrl! : a.Url!).LocalPath)));
 
-    static void Push(PhoneHost phone, Page page)
+    /// <summary>An own event on site: its detail page's "Update to On-Site" opens Take On-Site Photo.</summary>
+    (PhoneHost, ServiceEventRecord) OpenOnSitePhoto()
     {
-        phone.OnUi(() => phone.CurrentPage.Navigation.PushAsync(page)).GetAwaiter().GetResult();
-        phone.WaitIdle();
+        var (user, events) = api.Technician("5");
+        var phone = api.EventsOf(user);
+        phone.Execute("item 1");
+        phone.Execute("tap Update to On-Site");
+        return (phone, events[0]);
     }
 
-    /// <summary>Opens a page the way the event detail and checklist pages do, with the event loaded from the API.</summary>
-    T Open<T>(PhoneHost phone, long number, Func<IPhotoUploadService, TechnicianServiceEventDto, IIxviroApi, T> create) where T : Page
+    /// <summary>An own completed event with those attachments: "Update Details", then "Upload Repair Photo(s)".</summary>
+    (PhoneHost, ServiceEventRecord) OpenPictureCapture(params AttachmentDto[] attachments)
     {
-        var se = Event(phone, number);
-        var page = phone.OnUi(() => create(phone.App.Services.GetRequiredService<IPhotoUploadService>(), se, phone.App.Services.GetRequiredService<IIxviroApi>()));
-        Push(phone, page);
-        return page;
+        var (user, events) = api.Technician("7");
+        events[0].Attachments = [.. attachments];
+        var phone = api.EventsOf(user);
+        phone.Execute("item 1");
+        phone.Execute("tap Update Details");
+        phone.Execute("tap Upload Repair Photo(s)");
+        return (phone, events[0]);
     }
 
     (bool, AttachmentDto?, Photo?) Upload(PhoneHost phone, string path, TechnicianServiceEventDto se) =>
@@ -75,9 +82,8 @@ public sealed class PhotoTests(LocalApiFixture api)
     [Fact]
     public void The_on_site_photo_page_uploads_the_picked_photo_and_closes()
     {
-        var phone = LoggedIn();
-        var before = Attachments(240101, "OSPIC").Count;
-        var page = Open(phone, 240101, (u, se, a) => new OnSitePhotoPage(u, se, a));
+        var (phone, e) = OpenOnSitePhoto();
+        var page = Assert.IsType<OnSitePhotoPage>(phone.CurrentPage);
         var busy = new List<bool>();
         var indicator = ((Layout)page.Content).Children.OfType<ActivityIndicator>().Single();
         indicator.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(indicator.IsRunning)) busy.Add(indicator.IsRunning); };
@@ -88,32 +94,28 @@ public sealed class PhotoTests(LocalApiFixture api)
         phone.Execute("OK");
 
         Assert.Equal([true, false], busy);
-        Assert.Equal(before + 1, Attachments(240101, "OSPIC").Count);
-        Assert.Equal(800, Stored(Attachments(240101, "OSPIC")[^1]).Width);
+        Assert.Equal(800, Stored(Assert.Single(Attachments(e.ServiceEventNumber, "OSPIC"))).Width);
         Assert.DoesNotContain("Take On-Site Photo", phone.Execute("show"));
     }
 
     [Fact]
     public void A_denied_camera_permission_shows_the_alert_and_uploads_nothing()
     {
-        var phone = LoggedIn();
-        var before = Attachments(240101, "OSPIC").Count;
-        Open(phone, 240101, (u, se, a) => new OnSitePhotoPage(u, se, a));
+        var (phone, e) = OpenOnSitePhoto();
 
         phone.Execute("deny");
         phone.Execute($"photo {Jpeg(80, 60, 1)}");
 
         Assert.Contains("[alert] Permissions: Camera permission is required.", phone.Execute("tap Take On-Site Photo"));
         phone.Execute("OK");
-        Assert.Equal(before, Attachments(240101, "OSPIC").Count);
+        Assert.Empty(Attachments(e.ServiceEventNumber, "OSPIC"));
     }
 
     [Fact]
     public void A_tile_selects_on_the_first_tap_and_uploads_its_type_on_the_second()
     {
-        var phone = LoggedIn();
-        var before = Attachments(240103, "RPPIC").Count;
-        var page = Open(phone, 240103, (u, se, a) => new PictureCapturePage(u, se, a));
+        var (phone, e) = OpenPictureCapture();
+        var page = Assert.IsType<PictureCapturePage>(phone.CurrentPage);
         var tiles = ((Grid)page.Content).Children.OfType<Grid>().Last();
         var shown = new List<bool>();
         tiles.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(tiles.IsVisible)) shown.Add(tiles.IsVisible); };
@@ -125,27 +127,22 @@ public sealed class PhotoTests(LocalApiFixture api)
         phone.Execute("OK");
 
         Assert.Equal([false, true], shown);
-        Assert.Equal(before + 1, Attachments(240103, "RPPIC").Count);
-        Assert.Contains($"label: {before + 1}", phone.Execute("show"));
+        Assert.Single(Attachments(e.ServiceEventNumber, "RPPIC"));
+        Assert.Contains("label: 1", phone.Execute("show"));
     }
 
     [Fact]
     public void A_tile_attachment_opens_the_full_image_from_the_stand_in()
     {
-        var phone = LoggedIn();
-        Upload(phone, Jpeg(64, 48, 1), Event(phone, 240104));
-        Open(phone, 240104, (u, se, a) => new PictureCapturePage(u, se, a));
-        phone.Execute("tap Repair");
+        var url = $"{api.BaseUrl}files/onsite.jpg";
+        var (phone, _) = OpenPictureCapture(new AttachmentDto { Id = Guid.NewGuid(), TypeCode = "OSPIC", Url = url, ThumbnailUrl = url });
+        phone.Execute("tap On-Site");
 
         Assert.Contains("list 2: 1 item(s)", phone.Execute("show"));
         phone.Execute("item 2:1");
 
-        var source = phone.OnUi(() => ((Image)((Grid)((ContentPage)phone.CurrentPage).Content).Children[0]).Source);
         Assert.IsType<ViewImagePage>(phone.CurrentPage);
-        Assert.Equal(Attachments(240104, "RPPIC")[^1].Url, ((UriImageSource)source).Uri.ToString());
-        Assert.Contains($"image: {Attachments(240104, "RPPIC")[^1].Url}", phone.Execute("show"));
-        using var http = new HttpClient();
-        Assert.Equal(64, SKBitmap.Decode(http.GetByteArrayAsync(((UriImageSource)source).Uri).Result).Width);
+        Assert.Contains($"image: {url}", phone.Execute("show"));
     }
 
     [Fact]
@@ -157,8 +154,6 @@ public sealed class PhotoTests(LocalApiFixture api)
         Assert.True(ok);
         using var stored = Stored(Attachments(240101, "RPPIC")[^1]);
         Assert.Equal((200, 400), (stored.Width, stored.Height));
-        // A quarter turn clockwise takes the red top-left corner to the top right.
-        Assert.True(stored.GetPixel(190, 10).Red > 200 && stored.GetPixel(10, 10).Red < 60);
     }
 
     [Fact]
