@@ -47,6 +47,15 @@ static class OwnTechnician
         phone.Execute("tap Service Events");
         return phone;
     }
+
+    /// <summary>An own event at that status, its detail page opened from My Service Events.</summary>
+    public static (PhoneHost Phone, ServiceEventRecord Event) EventDetail(this LocalApiFixture api, string status)
+    {
+        var (user, events) = api.Technician(status);
+        var phone = api.EventsOf(user);
+        phone.Execute("item 1");
+        return (phone, events[0]);
+    }
 }
 
 /// <summary>Jobs 5 and 6: my service events, the quick status update, event detail, customer details.</summary>
@@ -111,8 +120,7 @@ public sealed class EventsTests(LocalApiFixture api)
     [Fact]
     public void View_detail_shows_the_customers_memo_notes_and_preferences()
     {
-        var phone = api.EventsOf(api.Technician("2").User);
-        phone.Execute("item 1");
+        var (phone, _) = api.EventDetail("2");
 
         phone.Execute("tap View Detail");
 

@@ -56,11 +56,9 @@ public sealed class PhotoTests(LocalApiFixture api)
     /// <summary>An own event on site: its detail page's "Update to On-Site" opens Take On-Site Photo.</summary>
     (PhoneHost, ServiceEventRecord) OpenOnSitePhoto()
     {
-        var (user, events) = api.Technician("5");
-        var phone = api.EventsOf(user);
-        phone.Execute("item 1");
+        var (phone, e) = api.EventDetail("5");
         phone.Execute("tap Update to On-Site");
-        return (phone, events[0]);
+        return (phone, e);
     }
 
     /// <summary>An own completed event with those attachments: "Update Details", then "Upload Repair Photo(s)".</summary>

@@ -11,11 +11,9 @@ public sealed class RepairDetailTests(LocalApiFixture api)
     /// <summary>An own event in progress, its detail page's "Enter Repair Detail" tapped.</summary>
     (PhoneHost Phone, ServiceEventRecord Event) OpenRepairDetail()
     {
-        var (user, events) = api.Technician("6");
-        var phone = api.EventsOf(user);
-        phone.Execute("item 1");
+        var (phone, e) = api.EventDetail("6");
         phone.Execute("tap Enter Repair Detail");
-        return (phone, events[0]);
+        return (phone, e);
     }
 
     static void Fill(PhoneHost phone, bool problems = true)

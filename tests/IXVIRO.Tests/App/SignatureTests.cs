@@ -12,13 +12,11 @@ public sealed class SignatureTests(LocalApiFixture api)
     /// <summary>An own completed event: its detail page's "Update Details", then "Capture Signature" tapped.</summary>
     (PhoneHost Phone, ServiceEventRecord Event) OpenSignaturePad()
     {
-        var (user, events) = api.Technician("7");
-        var phone = api.EventsOf(user);
-        phone.Execute("item 1");
+        var (phone, e) = api.EventDetail("7");
         phone.Execute("tap Update Details");
         Assert.Contains("label: Signature: Missing", phone.Execute("show"));
         phone.Execute("tap Capture Signature");
-        return (phone, events[0]);
+        return (phone, e);
     }
 
     [Fact]
