@@ -83,6 +83,7 @@ public partial class CustomerDetailsPage : ContentPage, INotifyPropertyChanged
 	{
 		base.OnAppearing();
 
+		preferences.Clear();
 		foreach (var p in _profile?.ProfilePreferences?.ToObservableCollection() ?? new ObservableCollection<TechnicianCustomerPreferenceItemDto>())
 		{
 			preferences.Add(new PreferencesViewModel()
