@@ -35,15 +35,23 @@ public partial class OnSitePhotoPage : ContentPage
 
         // 1. Load or cache AttachmentTypes
         var cached = CacheHelper.Load<List<AttachmentTypeDto>>("AttachmentTypes");
-        // A cached empty list counts as loaded, so the types are not fetched again and the
-        // take-photo step reports the type as missing.
-        if (cached == null)
+        // A cached empty list counts as not loaded, so the types are fetched again.
+        if (cached == null || cached.Count == 0)
         {
-            var types = await _api.AttachmentTypeListAsync();
-            var list = types?.Data?.ToList() ?? new List<AttachmentTypeDto>();
+            List<AttachmentTypeDto> list;
+            try
+            {
+                var types = await _api.AttachmentTypeListAsync();
+                list = types?.Data?.ToList() ?? new List<AttachmentTypeDto>();
+            }
+            catch (Exception)
+            {
+                list = new List<AttachmentTypeDto>();
+            }
 
-            // A failed or empty response is cached as an empty list.
-            CacheHelper.Save("AttachmentTypes", list);
+            // Only a non-empty response is cached.
+            if (list.Count > 0)
+                CacheHelper.Save("AttachmentTypes", list);
 
             cached = list;
         }
@@ -113,10 +121,17 @@ public partial class OnSitePhotoPage : ContentPage
         }
 
         // Refresh to include new attachment
-        var seRefresh = await _api.ServiceEventAsync(_se.ServiceEventId);
-        if (seRefresh?.Data != null)
+        try
         {
-            _se = seRefresh.Data;
+            var seRefresh = await _api.ServiceEventAsync(_se.ServiceEventId);
+            if (seRefresh?.Data != null)
+            {
+                _se = seRefresh.Data;
+            }
+        }
+        catch (Exception)
+        {
+            // The refresh failed; the event held so far is kept.
         }
 
         await Navigation.PopAsync();
