@@ -100,20 +100,28 @@ public partial class PictureCapturePage : ContentPage
         IsBusy = true;
         OnPropertyChanged(nameof(IsNotBusy));
 
-        // A cached list is used as is, even when empty; only a null result reaches the API.
+        // A non-empty cached list is used as is; a null or empty result reaches the API.
         var cached = CacheHelper.Load<List<AttachmentTypeDto>>("AttachmentTypes");
 
-        if (cached is not null)
+        if (cached is { Count: > 0 })
         {
             _attachmentTypes = cached;
         }
         else
         {
             // cache miss → hit API
-            var response = await _api.AttachmentTypeListAsync();
-            // A failed or empty response is cached as an empty list, which then stops later calls
-            // from reaching the API.
-            var list = response?.Data?.ToList() ?? [];
+            List<AttachmentTypeDto> list;
+            try
+            {
+                var response = await _api.AttachmentTypeListAsync();
+                list = response?.Data?.ToList() ?? [];
+            }
+            catch (Exception)
+            {
+                list = [];
+            }
+            // A failed or empty response is cached as an empty list, which a later visit treats
+            // as a miss and retries.
             CacheHelper.Save("AttachmentTypes", list);
             _attachmentTypes = list;
         }
@@ -179,16 +187,6 @@ public partial class PictureCapturePage : ContentPage
         _ => PictureType.Unspecified
     };
 
-    private Guid MapSelectedPicTypeToAttachmentTypeId()
-    {
-        // Matches through the enum, so every code outside the switch maps to Unspecified; with
-        // several such types the first one in the list wins, and Guid.Empty comes back when
-        // nothing matches.
-        var type = _attachmentTypes?.FirstOrDefault(x => (int)MapCodeToEnum(x.Code) == SelectedPicType);
-        return type?.Id ?? Guid.Empty;
-    }
-
-
     private void UpdateSelectedCollections()
     {
         var selectedItem = PictureTypes.FirstOrDefault(x => (int)x.Type == SelectedPicType);
@@ -201,9 +199,9 @@ public partial class PictureCapturePage : ContentPage
     private async Task TakePhotoAsync(PictureTypeItem item)
     {
         if (item == null) return;
-        // The type id is resolved from SelectedPicType before the switch below, so it always
-        // matches the already selected tile whenever the upload branch is reached.
-        Guid _pictureType = MapSelectedPicTypeToAttachmentTypeId();
+        // The type id is the tapped tile's own, so it always matches the code sent with the
+        // upload.
+        Guid _pictureType = item.id;
         string _pictureTypeCode = item.Code;
 
         // The first tap on a tile that is not the selected one only switches the shown list and
