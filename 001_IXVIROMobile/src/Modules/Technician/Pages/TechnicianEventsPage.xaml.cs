@@ -163,8 +163,15 @@ public partial class TechnicianEventsPage : ContentPage
 
                 // After the status call the whole list is loaded again so that cards show the
                 // server's state.
-                await _api.ServiceEventStatusUpdateAsync(item.ServiceEventId, "5");
-                OnPropertyChanged(nameof(ServiceEventCard.IsDispatched));
+                try
+                {
+                    await _api.ServiceEventStatusUpdateAsync(item.ServiceEventId, "5");
+                    OnPropertyChanged(nameof(ServiceEventCard.IsDispatched));
+                }
+                catch(Exception ex)
+                {
+                    await DisplayAlert("Error", "Failed to update status: " + ex.Message, "OK");
+                }
             }
         }
         await LoadAsync();
