@@ -64,11 +64,18 @@ public partial class UpdateDetailPage : ContentPage, INotifyPropertyChanged
     {
         base.OnAppearing();
         // Re-fetch to get latest attachments/repair detail
-        var latest = await _api.ServiceEventAsync(_se.ServiceEventId);
-        // If the fetch returns no data, the last known event is kept and the checks are recomputed
-        // from it.
-        if (latest?.Data != null)
-            _se = latest.Data;
+        try
+        {
+            var latest = await _api.ServiceEventAsync(_se.ServiceEventId);
+            // If the fetch returns no data, the last known event is kept and the checks are recomputed
+            // from it.
+            if (latest?.Data != null)
+                _se = latest.Data;
+        }
+        catch (Exception)
+        {
+            // The fetch failed; the last known event is kept.
+        }
         RefreshChecks();
     }
 
