@@ -44,6 +44,9 @@ public sealed class StartTests(LocalApiFixture api)
         phone.Execute("No");
         Assert.False(phone.Exited);
         Assert.Contains("My Service Events", phone.Execute("show"));
+        Assert.Contains("[alert] Update Available", phone.LogIn("jsmith", "Tech123!"));
+        phone.Execute("No");
+        Assert.Contains("label: John Smith", phone.Execute("show"));
 
         api.Store.Data.MobileVersion.ForceUpdate = true;
         try

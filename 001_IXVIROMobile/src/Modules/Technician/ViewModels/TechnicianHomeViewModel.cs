@@ -84,8 +84,7 @@ public partial class TechnicianHomeViewModel : ObservableObject
 
         
         // A server version that is the same as or older than the installed one counts as current;
-        // only the else branch loads the profile, so after an update prompt the profile is never
-        // filled in.
+        // the profile is loaded then, or after the user declines an optional update.
         if (IsOlderVersion(currentVersion, version))
         {
             if (forceUpdate)
@@ -103,6 +102,7 @@ public partial class TechnicianHomeViewModel : ObservableObject
                     await Launcher.OpenAsync(new Uri(downloadUrl));
                     this.CloseApp();
                 }
+                await LoadUserProfileAsync();
             }
         }
         else
