@@ -145,11 +145,12 @@ namespace IXVIRO.Common
                     return Path.Combine(rDto.OutDir, rDto.ReportName + ".html");
             }
 
-            // The report class is found by name: "IXVIRO.Common." + type + "Report". The types listed
-            // here all share the individual results report class.
+            // The report class is found by name: "IXVIRO.Common." + type + "Report". Team results use
+            // their own class; the other types listed here all share the individual results report class.
             switch (info.Type)
             {
                 case EReportType.TeamResults:
+                    break;
                 case EReportType.FinalResults:
                 case EReportType.SectionFinalResults:
                 case EReportType.SectionResults:
