@@ -276,11 +276,15 @@ namespace IXVIRO.Common.FTP
                         st.Write(buffer, 0, count);
                         total += count;
 
-                        // Reports 0 to 100 after each 1 MB chunk. There is no cancel check and no
-                        // GetResponse call here.
+                        // Reports 0 to 100 after each 1 MB chunk. There is no cancel check
+                        // inside the loop.
                         decimal percentage = (decimal)(total * 100.0 / fs.Length);
                         progress.Report(percentage);
                     }
+                }
+
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                {
                 }
             }
         }
