@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -91,7 +92,7 @@ namespace IXVIRO.Common
 						// Lines are copied from the first line whose leading timestamp parses and
 						// is on or after the cut-off. Every later line is kept, including lines
 						// without a timestamp. If no line qualifies, the log ends up empty.
-						if( !append && line.Contains(": ") && DateTime.TryParse(line.Substring(0, line.IndexOf(": ")), out dte) && dte >= cutOffDate )
+						if( !append && line.Contains(": ") && DateTime.TryParseExact(line.Substring(0, line.IndexOf(": ")), new[] { "MM/dd/yyyy HH:mm", "MM/dd/yyyy HH:mm:ss:fff" }, CultureInfo.CurrentCulture, DateTimeStyles.None, out dte) && dte >= cutOffDate )
 							append = true;
 
 						if( append )

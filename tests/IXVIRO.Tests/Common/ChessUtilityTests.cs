@@ -93,6 +93,11 @@ public class ChessUtilityTests
             Assert.EndsWith(": recent", lines[0]);
             Assert.Equal("recent continuation", lines[1]);
             Assert.Contains("Removed log entries older then", lines[2]);
+
+            File.Delete(path);
+            new LogObj(path, logSecs: true).Write("recent, with seconds");
+            LogObj.ReduceLogSize(path, executionPeriodInDays: 0, daysToKeep: 10);
+            Assert.EndsWith(": recent, with seconds", File.ReadAllLines(path)[0]);
         }
         finally { File.Delete(path); }
     }
