@@ -34,7 +34,7 @@ namespace IXVIRO.Common.PopeyeParsingEngine
             var isCapture = s.Contains("*");
 
             var parts = s.Split('*', '-');
-            if (parts.Length != 2)
+            if (parts.Length != 2 || parts[0] == "0")
             {
                 return hm;
             }

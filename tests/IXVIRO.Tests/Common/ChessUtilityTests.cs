@@ -18,6 +18,8 @@ public class ChessUtilityTests
         Assert.Equal("_", PyUtil.NormalizeHalfMove("_", out from, out to));
         Assert.Equal("0-0-0", PyUtil.NormalizeHalfMove("0-0-0", out from, out to));
         Assert.Null(from);
+        Assert.Equal("1.0-0", PyUtil.NormalizeHalfMove("1.0-0", out from, out to));
+        Assert.Null(from);
 
         var rows = new List<List<string>> { new() { "1.Sb1-c3", "e7*d6" }, new() { "2.Sc3-b5" } };
         Assert.Equal("1.Nc3 exd6 \n2.Nb5 \n", PyUtil.Serialize2String(rows));
