@@ -69,7 +69,10 @@ namespace IXVIRO.Common.Print.PrintCellNS
             if (ForeColor != Color.Black)
             {
                 // A recolored copy is built on every draw; black draws the image as it is.
-                g.DrawImage(ChangeColor(image, ForeColor), rectf);
+                using (var recolored = ChangeColor(image, ForeColor))
+                {
+                    g.DrawImage(recolored, rectf);
+                }
             }
             else
             {
