@@ -72,9 +72,9 @@ public class PrintDto
         var ff = RegularFont.FontFamily;
         FontStyle fs = RegularFont.Style;
         int emHeight = ff.GetEmHeight(fs);
-        // The font's ascent is scaled to sixteenths of the em height. For example, with ascent
-        // 1854 and em 2048, (1854 * 16) / 2048 = 14.
-        int cellAscent = ff.GetCellAscent(fs) * 16 / emHeight;
+        // The font's ascent is scaled to the font size. For example, with ascent 1854, em 2048
+        // and size 32, (1854 * 32) / 2048 = 28.
+        int cellAscent = (int)(ff.GetCellAscent(fs) * RegularFont.Size / emHeight);
 
         // Values of 29 or less leave PieceSize.None. Thresholds are checked from the largest down,
         // so the first match wins.
