@@ -72,7 +72,7 @@ namespace IXVIRO.Common.Print
             for (int row = 0; row < Rows; row++)
             {
                 // Start below any real height so Max picks the first measured value; rows past the
-                // last problem keep this value.
+                // last problem are set to 0 below.
                 heights[row] = int.MinValue;
 
                 for (int col = 0; col < Cols; col++)
@@ -107,6 +107,8 @@ namespace IXVIRO.Common.Print
 
                     heights[row] = Max(heights[row], dd.Height);
                 }
+                if (heights[row] == int.MinValue)
+                    heights[row] = 0;
             }
 
             return heights;
