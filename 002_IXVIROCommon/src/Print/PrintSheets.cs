@@ -49,6 +49,8 @@ namespace IXVIRO.Common.Print
             // Range check happens before advancing, so ToPage counts pages across all rounds.
             if (RangePrinting && CurrentPage > PrinterSettings.ToPage)
             {
+                mRoundPages = null;
+                mCurrentRoundPage = -1;
                 e.HasMorePages = false;
                 return;
             }
@@ -72,6 +74,8 @@ namespace IXVIRO.Common.Print
             }
 
             //end
+            mRoundPages = null;
+            mCurrentRoundPage = -1;
             e.HasMorePages = false;
         }
 
