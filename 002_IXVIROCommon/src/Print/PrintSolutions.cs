@@ -602,9 +602,9 @@ namespace IXVIRO.Common.Print
 
 		/// <summary>
 		/// Comment lines are split on "\n" with empty lines dropped, matching PrintComment. This
-		/// measures with the default SmallFont, while printing uses solFonts.
+		/// measures with the same SmallFont from solFonts that printing uses.
 		/// </summary>
-		private PrintSolutions MeasureComment(Graphics g, MSTMProblem problem, out SizeF size)
+		private PrintSolutions MeasureComment(Graphics g, MSTMProblem problem, FontItemList solFonts, out SizeF size)
 		{
 			float height = 0;
 			float width = 0;
@@ -614,9 +614,9 @@ namespace IXVIRO.Common.Print
 				string sComment = problem.Comment;
 				string[] comments = sComment.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-				Font fSol = Fonts[EFontID.SmallFont].Font;
+				Font fSol = solFonts[EFontID.SmallFont].Font;
 
-				height += kSolutionMargin + comments.Length * fSol.Height;
+				height += kSolutionMargin + comments.Length * solFonts[EFontID.SmallFont].Height;
 				foreach (string comment in comments)
 					width = Math.Max(g.MeasureString(comment, fSol).Width, width);
 			}
@@ -703,7 +703,7 @@ namespace IXVIRO.Common.Print
 			// and printed heights agree.
 			MeasureHeader(g, problem, problemID, out SizeF headerSize).ExpandSize(ref wholeSize, headerSize)
 				.MeasureMatrix(g, problem, item, solFonts, out SizeF matrixSize).ExpandSize(ref wholeSize, matrixSize)
-				.MeasureComment(g, problem, out SizeF commentSize).ExpandSize(ref wholeSize, commentSize)
+				.MeasureComment(g, problem, solFonts, out SizeF commentSize).ExpandSize(ref wholeSize, commentSize)
 				.MeasurePoints(g, points, solFonts, out SizeF pointsSize).ExpandSize(ref wholeSize, pointsSize)
 				.MeasureYacpdb(g, problem, out SizeF yacpdbSize).ExpandSize(ref wholeSize, yacpdbSize);
 
