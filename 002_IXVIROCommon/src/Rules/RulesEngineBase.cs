@@ -319,9 +319,9 @@ namespace IXVIRO.Common.Rules
 			rt.Add(new TableRow
 			{
 				ID = "R3",
-				Status = Tourney.ManuallyCheckedRules.GetStatus("R3"),
+				Status = r3sts,
 				Rule = Cfg[EM.R3Rule],
-				Value = "-"
+				Value = (string.IsNullOrWhiteSpace(r3val) ? "-" : r3val)
 			});
 			rt.Add(new TableRow
 			{
