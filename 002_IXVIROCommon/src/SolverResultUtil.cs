@@ -44,7 +44,7 @@ namespace IXVIRO.Common
 			if( srl.GetNumberOfRatedSolvers( float.MinValue ) < 15 )
 				return null;
 
-			ManTitleType[] mts = { ManTitleType.IGM, ManTitleType.WGM, ManTitleType.IM, ManTitleType.FM };
+			ManTitleType[] mts = { ManTitleType.FM, ManTitleType.IM, ManTitleType.WGM, ManTitleType.IGM };
 			// The arrays are index-aligned with mts: level i needs a top-five average of
 			// minRatings[i], at least minGroup solvers rated that high, and a performance of
 			// perfRatingNeeded[i].
