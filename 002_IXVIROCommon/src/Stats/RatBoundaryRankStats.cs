@@ -39,9 +39,9 @@ namespace IXVIRO.Common.Stats
             Items.Add(new RatBoundaryRankItem
             {
                ID = $"{id / 100}.{id % 100:00}",
-               Rank2550 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2550).Max(x => x.Rank),
-               Rank2450 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2450).Max(x => x.Rank),
-               Rank2350 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2350).Max(x => x.Rank),
+               Rank2550 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2550).Select(x => x.Rank).DefaultIfEmpty().Max(),
+               Rank2450 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2450).Select(x => x.Rank).DefaultIfEmpty().Max(),
+               Rank2350 = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rating >= 2350).Select(x => x.Rank).DefaultIfEmpty().Max(),
                Top100Avg = rl.Solvers.Items.Where(x => x.Type == ERatingType.Rated && x.Rank <= 100).Average(y => y.Rating).ToString("0.00")
             });
          }
