@@ -57,6 +57,15 @@ namespace IXVIRO.Common.Stats
                 // First cannot fail here because every ID came from both lists.
                 var rankA = itemA.Tournaments.First(x => x.ID == id).Rank;
                 var rankB = itemB.Tournaments.First(x => x.ID == id).Rank;
+                // An unofficial result (-1) ranks below any official placing.
+                if (rankA == -1)
+                {
+                    rankA = int.MaxValue;
+                }
+                if (rankB == -1)
+                {
+                    rankB = int.MaxValue;
+                }
                 // A lower rank number is the better placing, so BetterA + BetterB + Tied always
                 // equals Total.
                 if (rankA < rankB)
