@@ -322,9 +322,9 @@ namespace IXVIRO.Common
                                 var ev = (MEventBase) ei.Clone();
                                 ev.SortIndex += ((i == numDays - 1) ? (byte) 0 : (byte) ((i + 1) * 10)); // n=2: 1,2   n=3: 1,2,3
                                 ev.StartDate = date;
-                                // Each per-day copy keeps the original end date, unlike the
-                                // tournament events above, which end on their own day.
-                                ev.EndDate = ei.EndDate;
+                                // Each per-day copy ends on its own day, like the tournament
+                                // events above.
+                                ev.EndDate = date;
                                 ev.Name = ei.Name + " (" + k + ")";
 
                                 evs.Items.Add(ev);
@@ -711,7 +711,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => values.Contains(x.Country)).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => values.Contains(x.Country)).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -723,7 +723,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => x.DirectorID == fd.ID).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => x.DirectorID == fd.ID).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -735,7 +735,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => values.Contains(x.LeagueTypeStr)).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => values.Contains(x.LeagueTypeStr)).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -747,7 +747,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => values.Contains(x.Location.ToUpper())).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => values.Contains(x.Location.ToUpper())).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -761,7 +761,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => x.ProblemsSelectorID == fd.ID).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => x.ProblemsSelectorID == fd.ID).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -775,7 +775,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => vl.Contains(x.Tag, StringComparer.CurrentCultureIgnoreCase)).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => vl.Contains(x.Tag, StringComparer.CurrentCultureIgnoreCase)).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -785,7 +785,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => x.Coefficient == 0).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => x.Coefficient == 0).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
 
@@ -797,7 +797,7 @@ namespace IXVIRO.Common
                             tis.AddRange(til.Items.Where(x => values.Contains(x.StartDate.Year.ToString())).ToList());
                         else
                             foreach (var ti in til.Items.Where(x => values.Contains(x.StartDate.Year.ToString())).ToList())
-                                tis.Remove(ti);
+                                tis.RemoveAll(x => Equals(x, ti));
                     }
                         break;
                 }
