@@ -136,13 +136,15 @@ namespace IXVIRO.Common.Worker
          // An existing file is removed first so that SaveAs writes a new file under the same name.
          if (File.Exists(xlsPath)) File.Delete(xlsPath);
 
+         List<int> exc1 = null;
+         Excel.Application xlApp = null;
          try
          {
             // This snapshot of Excel processes is taken before this worker starts its own
             // instance. It is handed to KillExcelProcesses after the COM objects are released.
-            List<int> exc1 = X2XBase.GetExcelProcesses();
+            exc1 = X2XBase.GetExcelProcesses();
 
-            Excel.Application xlApp = (Excel.Application)new Excel.Application();
+            xlApp = (Excel.Application)new Excel.Application();
             if (xlApp == null)
             {
                UpdateProgress("[01] - Failed to create Excel application!Excel is not properly installed!!", 0);
@@ -320,8 +322,8 @@ namespace IXVIRO.Common.Worker
                sheetNonActive.Cells[row, col++] = highestRatingStr;
                if (matPlus)
                {
-                  sheetNonActive.Cells[row, 8] = slv.Birthdate.Value;
-                  sheetNonActive.Cells[row, 9] = slv.ID;
+                  sheetNonActive.Cells[row, col++] = slv.Birthdate.Value;
+                  sheetNonActive.Cells[row, col++] = slv.ID;
                }
                ++row;
                if (i % per == 0)
@@ -507,6 +509,7 @@ namespace IXVIRO.Common.Worker
             Marshal.ReleaseComObject(sheetRating);
             Marshal.ReleaseComObject(workbook);
             Marshal.ReleaseComObject(xlApp);
+            xlApp = null;
 
             X2XBase.KillExcelProcesses(exc1);
 
@@ -518,6 +521,23 @@ namespace IXVIRO.Common.Worker
             // goes to the progress output.
             UpdateProgress("[08] - EXCEPTION THROWN: " + ex.Message + "Exception thrown: " + ex?.ToString(), 0);
             return 1;
+         }
+         finally
+         {
+            // An export that ended early still has its own Excel instance running.
+            if (xlApp != null)
+            {
+               try
+               {
+                  xlApp.DisplayAlerts = false;
+                  xlApp.Quit();
+                  Marshal.ReleaseComObject(xlApp);
+               }
+               catch (Exception)
+               {
+               }
+               X2XBase.KillExcelProcesses(exc1);
+            }
          }
          return 0;
       }
