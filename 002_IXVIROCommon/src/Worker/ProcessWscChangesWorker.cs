@@ -69,7 +69,7 @@ namespace IXVIRO.Common.Worker
     /// The order matters: the lists must exist before matching, matching fills the working copy
     /// before the scan reads it, and records are saved before the info page reloads them from the
     /// service. Checksums are taken last so they include the new pages. An exception stops the
-    /// remaining steps, and Output keeps whatever was set before it.
+    /// remaining steps, sets Aborted and puts its message in Output.
     /// </summary>
     protected override void OnDoWork(DoWorkEventArgs e)
     {
@@ -84,8 +84,10 @@ namespace IXVIRO.Common.Worker
         CreateInfoHtml(leagueDir);
         CheckUpdates(leagueDir);
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Aborted = true;
+        Output = ex.Message;
       }
     }
 
