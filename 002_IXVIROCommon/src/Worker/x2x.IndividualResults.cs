@@ -301,9 +301,9 @@ namespace IXVIRO.Common.Worker
             HAlign(namePos, 5, namePos, rowCount - 1, Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignLeft);
 
             Merge(1, 1, rowMaxCount, 1);
-            // Merges columns 2 to 4 of each of the first seven header columns, so each solver
+            // Merges columns 2 to 4 of each of the maxCol solver header columns, so each solver
             // header spans the three header rows.
-            for (int i = 1; i < 8; i++)
+            for (int i = 1; i <= maxCol; i++)
                 Merge(i, 2, i, 4);
 
             Merge(1, rowCount, rowMaxCount, rowCount);
