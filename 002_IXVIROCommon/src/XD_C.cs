@@ -58,8 +58,13 @@ namespace IXVIRO.Common
 					for (int j = 0; j < mItem.NumberOfProblems; j++)
 					{
 						// FirstProblemID counts from 1; for example, first ID 4 with j = 2 gives
-						// list index 5. The index must exist in bkp.Items.
+						// list index 5. An index beyond bkp.Items counts as a change.
 						var problemIndex = mItem.FirstProblemID - 1 + j;
+						if (problemIndex >= bkp.Items.Count)
+						{
+							deltaProblems.Add(problemIndex);
+							continue;
+						}
 						var mProblem = mItem.Items[j].Problem;
 						var rbptProblem = bkp.Items[problemIndex].Problem;
 
