@@ -1209,7 +1209,13 @@ namespace IXVIRO.Common
         {
             CalcTourneyCategory(cfg, virtualPerformance);
             if(!IsRated(virtualPerformance))
+            {
+                if(virtualPerformance)
+                {
+                    CalcTourneyCategory(cfg, false);
+                }
                 return null;
+            }
 
             RatingItemList list = cfg.DSM.Get<IRatingCalculationService>().CalculateRating(this, int.MaxValue, virtualPerformance, true);
             cfg.DSM.Release<IRatingCalculationService>();
