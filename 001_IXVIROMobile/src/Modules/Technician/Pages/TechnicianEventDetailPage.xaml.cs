@@ -190,8 +190,15 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
         base.OnAppearing();
         IsBusy = true;
 
-        var response = await _api.ServiceEventAsync(_summary.ServiceEventId);
-        _se = response.Data;
+        try
+        {
+            var response = await _api.ServiceEventAsync(_summary.ServiceEventId);
+            _se = response.Data;
+        }
+        catch (Exception)
+        {
+            // The fetch failed; the last known event is kept.
+        }
         // The ETA is measured against UtcNow, so a negative span means the arrival time has
         // already passed.
         ETA = _se.EstimatedTimeArrival - DateTime.UtcNow;
@@ -302,31 +309,38 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
             return;
         }
 
-        switch (_se.StatusTypeCode)
+        try
         {
-            case "4": // En Route → On Site
-                await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "5"); // On Site
-                await RefreshEvent();
-                break;
+            switch (_se.StatusTypeCode)
+            {
+                case "4": // En Route → On Site
+                    await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "5"); // On Site
+                    await RefreshEvent();
+                    break;
 
-            case "5": // On Site → In Progress
-                await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "6"); // In Progress
-                await RefreshEvent();
-                // The photo page is pushed after the refresh, so it receives the reloaded event.
-                await Navigation.PushAsync(new OnSitePhotoPage( _uploader, _se, _api));
-                break;
+                case "5": // On Site → In Progress
+                    await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "6"); // In Progress
+                    await RefreshEvent();
+                    // The photo page is pushed after the refresh, so it receives the reloaded event.
+                    await Navigation.PushAsync(new OnSitePhotoPage( _uploader, _se, _api));
+                    break;
 
-            // This returns without the trailing refresh. The status moves to "7" only when the
-            // repair page calls back OnRepairDetailSaved.
-            case "6": // In Progress → Final Details
-                OnRepairDetailClicked(sender, e);
-                return;
+                // This returns without the trailing refresh. The status moves to "7" only when the
+                // repair page calls back OnRepairDetailSaved.
+                case "6": // In Progress → Final Details
+                    OnRepairDetailClicked(sender, e);
+                    return;
 
-            case "7": // Completed → Complete
-                await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "8"); // Complete
-                break;
+                case "7": // Completed → Complete
+                    await _api.ServiceEventStatusUpdateAsync(_se.ServiceEventId, "8"); // Complete
+                    break;
+            }
+            await RefreshEvent();
         }
-        await RefreshEvent();
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", "Failed to update status: " + ex.Message, "OK");
+        }
     }
 
     private async Task RefreshEvent()
