@@ -58,7 +58,7 @@ static class OwnTechnician
     }
 }
 
-/// <summary>Jobs 5 and 6: my service events, the quick status update, event detail, customer details.</summary>
+/// <summary>My service events, the quick status update, event detail, customer details.</summary>
 [Collection("Phone")]
 public sealed class EventsTests(LocalApiFixture api)
 {

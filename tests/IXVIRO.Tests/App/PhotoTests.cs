@@ -12,7 +12,7 @@ using SkiaSharp;
 
 namespace IXVIRO.Tests.App;
 
-/// <summary>Job 7: on-site photo, photos by type, view image, and PhotoUploadService's rules.</summary>
+/// <summary>On-site photo, photos by type, view image, and PhotoUploadService's rules.</summary>
 [Collection("Phone")]
 public sealed class PhotoTests(LocalApiFixture api)
 {

@@ -9,7 +9,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace IXVIRO.Tests.App;
 
-/// <summary>Jobs 10, 11 and 13: the portal page and GPS tracking, share logs, the Blazor host page.</summary>
+/// <summary>The portal page and GPS tracking, share logs, the Blazor host page.</summary>
 [Collection("Phone")]
 public sealed class PortalLogsBlazorTests(LocalApiFixture api)
 {

@@ -4,7 +4,7 @@ using MauiHost;
 
 namespace IXVIRO.Tests.App;
 
-/// <summary>Job 8: repair and problem details (RepairDetailPage) and the checklist (UpdateDetailPage).</summary>
+/// <summary>Repair and problem details (RepairDetailPage) and the checklist (UpdateDetailPage).</summary>
 [Collection("Phone")]
 public sealed class RepairDetailTests(LocalApiFixture api)
 {

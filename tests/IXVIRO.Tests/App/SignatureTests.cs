@@ -5,7 +5,7 @@ using SkiaSharp;
 
 namespace IXVIRO.Tests.App;
 
-/// <summary>Job 9: UpdateDetailPage's "Capture Signature", SignaturePadPage, the signature route.</summary>
+/// <summary>UpdateDetailPage's "Capture Signature", SignaturePadPage, the signature route.</summary>
 [Collection("Phone")]
 public sealed class SignatureTests(LocalApiFixture api)
 {

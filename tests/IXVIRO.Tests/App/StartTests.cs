@@ -6,7 +6,7 @@ using Microsoft.Maui.Storage;
 
 namespace IXVIRO.Tests.App;
 
-/// <summary>Jobs 1 to 4 and 12: start, permission gate, version check, log in, home, log out, environment.</summary>
+/// <summary>Start, permission gate, version check, log in, home, log out, environment.</summary>
 [Collection("Phone")]
 public sealed class StartTests(LocalApiFixture api)
 {
