@@ -82,8 +82,7 @@ namespace IXVIRO.Mobile
                 newVersion = curVersion;
                 forceUpdate = false;
             }
-            string updateURL = "";
-            updateURL = "https://app-updates.example/android.html";
+            string updateURL = "https://app-updates.example/android.html";
 
             // A null version response counts as "no update": newVersion equals curVersion, so the
             // comparison is false and the app proceeds to permissions. A reachable server is the

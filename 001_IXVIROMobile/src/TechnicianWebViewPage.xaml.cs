@@ -94,9 +94,7 @@ public partial class TechnicianWebViewPage : ContentPage
             forceUpdate = false;
         }
 
-        var updateURL = "";
-
-        updateURL = "https://techmobile.fieldservice.example/android.html";
+        var updateURL = "https://techmobile.fieldservice.example/android.html";
 
         if (IsOlderVersion(curVersion, newVersion))
         {

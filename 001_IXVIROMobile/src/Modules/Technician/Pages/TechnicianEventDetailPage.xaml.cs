@@ -280,7 +280,7 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
 
     private async void OpenCustomerInfo(object sender, EventArgs e)
     {
-        await Navigation.PushAsync(new CustomerDetailsPage(_se)); ;
+        await Navigation.PushAsync(new CustomerDetailsPage(_se));
     }
 
     private async void OnImageButtonClicked(object sender, EventArgs e)

@@ -79,8 +79,7 @@ public partial class TechnicianHomeViewModel : ObservableObject
         // is never older, so the app carries on.
         var version = mobileVersion?.version ?? currentVersion;
         var forceUpdate = mobileVersion?.forceUpdate ?? false;
-        var downloadUrl = string.Empty;
-        downloadUrl = "https://downloads.example/android.html";
+        var downloadUrl = "https://downloads.example/android.html";
 
         
         // A server version that is the same as or older than the installed one counts as current;
