@@ -231,9 +231,9 @@ namespace IXVIRO.Mobile
             // System.Version throws on strings that are not two to four numeric parts, such as
             // "1.2-beta"; OnAppearing is async void, so that exception is not returned to any
             // caller. Comparison is numeric per part: "1.10" is newer than "1.9".
-            Version version0 = new Version(curVersion);
-            Version version = new Version(newVersion);
-            return version0 < version;
+            Version curVer = new Version(curVersion);
+            Version newVer = new Version(newVersion);
+            return curVer < newVer;
         }
         void CloseApp()
         {
