@@ -122,10 +122,9 @@ namespace IXVIRO.Common.Extensions
                     // identity, so an equal but distinct object still counts as changed.
                     if (!Equals(targetProp.GetValue(target), value) || forceUpdate)
                     {
-                        // Null is let through without a type check, so a null source value is
-                        // written to the target; SetValue then throws if the target property is a
-                        // non-nullable value type.
-                        if (value == null || targetProp.PropertyType.IsAssignableFrom(sourceProp.PropertyType))
+                        // A null source value is type-checked like any other, so it is written
+                        // only where the declared types are assignable.
+                        if (targetProp.PropertyType.IsAssignableFrom(sourceProp.PropertyType))
                         {
                             targetProp.SetValue(target, value);
                             updatedFields.Add(targetProp.Name);
@@ -164,8 +163,8 @@ namespace IXVIRO.Common.Extensions
                 if (!Equals(targetProp.GetValue(target), value) || forceUpdate)
                 {
                     // Assignability is checked on declared types, so int to long or long to int is
-                    // skipped even when the value would fit.
-                    if (value == null || targetProp.PropertyType.IsAssignableFrom(sourceProp.PropertyType))
+                    // skipped even when the value would fit; a null value is checked the same way.
+                    if (targetProp.PropertyType.IsAssignableFrom(sourceProp.PropertyType))
                     {
                         targetProp.SetValue(target, value);
                         updatedFields.Add(targetProp.Name);

@@ -9,10 +9,11 @@ namespace IXVIRO.Common.Services
     /// </summary>
     public class BlazorMemoryCacheService : IBlazorMemoryCacheService
     {
-        private readonly Dictionary<string, CacheItem> _cache = new();
+        private readonly Dictionary<string, CacheItem> _cache = new(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// Throws KeyNotFoundException when the key is missing or its entry has expired.
+        /// Returns the default (null for reference types) when the key is missing or its entry has
+        /// expired.
         /// </summary>
         public T Get<T>(string key)
         {
@@ -21,7 +22,7 @@ namespace IXVIRO.Common.Services
                 return value!;
             }
 
-            throw new KeyNotFoundException();
+            return default!;
         }
 
         public bool TryGetValue<T>(string key, out T? value)

@@ -83,7 +83,7 @@ namespace IXVIRO.Common.Stats
             }
             var labels = new List<string>();
             labels.Add(rm[EM.SOLVER_A] + " - " + BetterA);
-            labels.Add(rm[EM.SOLVER_A] + " - " + BetterB);
+            labels.Add(rm[EM.SOLVER_B] + " - " + BetterB);
             // data is the same list object as labels, so the tied label added below also reaches
             // the chart.
             var data = labels;

@@ -20,7 +20,7 @@ public sealed class RootNavigator : IRootNavigator
 
     /// <summary>
     /// Each route uses Shell when a Shell is active. Otherwise it resolves the page from DI and
-    /// makes it the window root inside a new NavigationPage.
+    /// makes it the window root inside a new NavigationPage, or as it is when it is a Shell.
     /// </summary>
     public Task ToLoginAsync()
     {
@@ -81,7 +81,7 @@ public sealed class RootNavigator : IRootNavigator
             if (MauiApplication.Current?.Windows is { Count: > 0 } ws &&
                 ws.FirstOrDefault() is { } firstWindow)
             {
-                firstWindow.Page = new NavigationPage(page);
+                firstWindow.Page = page is Shell ? page : new NavigationPage(page);
                 return;
             }
 

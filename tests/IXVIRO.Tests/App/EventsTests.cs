@@ -103,18 +103,30 @@ public sealed class EventsTests(LocalApiFixture api)
         Assert.Contains("label: Problem 2 of 2", detail);
 
         events[0].InvoiceNumber = 90017; // the office issues a work order meanwhile
-        phone.Execute("tap Update to En Route");
+        phone.Execute("tap Update to On-Site");
         detail = phone.Execute("show");
         Assert.Equal("5", events[0].StatusTypeCode);
         Assert.Contains("label: WO #: 90017\n", detail);
-        Assert.Contains("button: Update to On-Site\n", detail);
+        Assert.Contains("button: Update to In Progress\n", detail);
 
-        phone.Execute("tap Update to On-Site");
+        phone.Execute("tap Update to In Progress");
         Assert.Equal("6", events[0].StatusTypeCode);
         Assert.Contains("== Take On-Site Photo (OnSitePhotoPage)", phone.Execute("show"));
         phone.Execute("back");
         phone.Execute("tap Enter Repair Detail");
         Assert.Contains("== Repair Details (RepairDetailPage)", phone.Execute("show"));
+    }
+
+    [Fact]
+    public void Event_detail_opens_without_a_crash_when_the_event_comes_back_empty()
+    {
+        var (user, events) = api.Technician("4");
+        var phone = api.EventsOf(user);
+        lock (api.Store.Lock)
+            api.Store.Data.ServiceEvents.Remove(events[0]); // gone from the server meanwhile
+
+        Assert.DoesNotContain("unhandled exception", phone.Execute("item 1"));
+        Assert.Contains("button: Update Status (hidden)", phone.Execute("show"));
     }
 
     [Fact]

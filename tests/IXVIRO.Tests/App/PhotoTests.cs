@@ -53,11 +53,11 @@ public sealed class PhotoTests(LocalApiFixture api)
     SKBitmap Stored(AttachmentDto a, bool thumbnail = false) =>
         SKBitmap.Decode(Path.Combine(api.Store.FilesFolder, Path.GetFileName(new Uri(thumbnail ? a.ThumbnailUrl! : a.Url!).LocalPath)));
 
-    /// <summary>An own event on site: its detail page's "Update to On-Site" opens Take On-Site Photo.</summary>
+    /// <summary>An own event on site: its detail page's "Update to In Progress" opens Take On-Site Photo.</summary>
     (PhoneHost, ServiceEventRecord) OpenOnSitePhoto()
     {
         var (phone, e) = api.EventDetail("5");
-        phone.Execute("tap Update to On-Site");
+        phone.Execute("tap Update to In Progress");
         return (phone, e);
     }
 

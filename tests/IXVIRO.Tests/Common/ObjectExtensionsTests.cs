@@ -33,6 +33,13 @@ public class ObjectExtensionsTests
         part3.UpdateFrom(new PartRequest { NAME = "via short overload" });
         Assert.Equal("via short overload", part3.Name);
         Assert.Empty(((Part?)null).UpdateFrom(req, null, true));
+
+        // A null source value whose type does not fit the target is skipped, not reset to default.
+        var part4 = new Part { Count = 5, Size = 7 };
+        var nulls = new { Count = (int?)null, Size = (string?)null };
+        Assert.Empty(part4.UpdateFrom(nulls, forceUpdate: true));
+        Assert.Empty(part4.UpdateFrom(nulls, new[] { "Count", "Size" }));
+        Assert.Equal((5, 7L), (part4.Count, part4.Size));
     }
 
     [Fact]

@@ -38,14 +38,14 @@ public class ServicesTests
     {
         IBlazorMemoryCacheService cache = new BlazorMemoryCacheService();
         cache.Set("user", "ada");
-        Assert.Equal("ada", cache.Get<string>("user"));
+        Assert.Equal("ada", cache.Get<string>("USER"));
         Assert.True(cache.TryGetValue("user", out string? v));
         Assert.Equal("ada", v);
 
         cache.Remove("user");
         Assert.False(cache.TryGetValue("user", out string? gone));
         Assert.Null(gone);
-        Assert.Throws<KeyNotFoundException>(() => cache.Get<string>("user"));
+        Assert.Null(cache.Get<string>("user"));
     }
 
     [Fact]
@@ -58,7 +58,7 @@ public class ServicesTests
         Thread.Sleep(120);
 
         Assert.False(cache.TryGetValue("a", out int _));
-        Assert.Throws<KeyNotFoundException>(() => cache.Get<int>("a"));
+        Assert.Equal(0, cache.Get<int>("a"));
         Assert.Equal(3, cache.Get<int>("b"));
     }
 

@@ -145,8 +145,9 @@ public partial class RepairDetailPage : ContentPage
             // Order alphabetically
             allMakes = allMakes.OrderBy(m => m.Name).ToObservableCollection();
         }
-        // Problems is appended to, not cleared, so each pass through the load path adds another
-        // copy of every problem.
+        // Cleared first so that a second pass through the load path does not add every problem
+        // again.
+        Problems.Clear();
         foreach (var problem in problems)
         {
             // Only the first tech record per problem is used; any further ones for the same
@@ -161,6 +162,7 @@ public partial class RepairDetailPage : ContentPage
                 Dispositions = Dispositions,
                 Works = Works,
                 Damages = Damages,
+                Positions = Positions,
                 AllMakes = allMakes,
                 Treads = treadPatterns?.ToObservableCollection()
             };

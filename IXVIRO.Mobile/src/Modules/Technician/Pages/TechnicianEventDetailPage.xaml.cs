@@ -200,8 +200,8 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
             // The fetch failed; the last known event is kept.
         }
         // The ETA is measured against UtcNow, so a negative span means the arrival time has
-        // already passed.
-        ETA = _se.EstimatedTimeArrival - DateTime.UtcNow;
+        // already passed. With no event loaded the last ETA is kept.
+        ETA = _se?.EstimatedTimeArrival - DateTime.UtcNow ?? ETA;
         UpdateButtonVisibility();
 
         OnPropertyChanged(nameof(ServiceEventNumber));
@@ -249,12 +249,12 @@ public partial class TechnicianEventDetailPage : ContentPage, INotifyPropertyCha
         switch (_se?.StatusTypeCode)
         {
             case "4": // En Route
-                StatusButtonText = "Update to En Route";
+                StatusButtonText = "Update to On-Site";
                 ShowStatusButton = true;
                 break;
 
             case "5": // On Site
-                StatusButtonText = "Update to On-Site";
+                StatusButtonText = "Update to In Progress";
                 ShowStatusButton = true;
                 break;
 
